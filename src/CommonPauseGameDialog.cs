@@ -1,0 +1,91 @@
+using UnityEngine;
+using UnityEngine.UI;
+using SimpleSignals;
+
+/// <summary>
+/// Pause dialog that appears on pause and hides on resume or game end.
+/// </summary>
+public class CommonPauseGameDialog : MonoBehaviour {
+    #region Public references
+    public CanvasGroup CanvasGroup;
+    public Transform DialogTransform;
+    public float animSpeed = 0.25f;
+    #endregion
+
+    #region Private references
+    float scale = 0.9f;
+    bool isVisible = false;
+    public bool IsVisible { get { return isVisible; } }
+    #endregion
+
+    #region Monobehaviour lifecycle
+    void Start () {
+        GlobalContext.BindSignals(this);
+        Hide(false);
+	}
+    #endregion
+
+    #region Signal responders
+    [ListenTo(typeof(PauseGameSignal))]
+    public void OnPauseGameSignal() {
+        // Shown with no animation, unlike the end-game and settings dialogs.
+        Show(false);
+    }
+
+    [ListenTo(typeof(ResumeGameSignal))]
+    public void OnResumeGameSignal() {
+        // Animates only if it was showing; otherwise hides instantly.
+        Hide(isVisible);
+    }
+
+    [ListenTo(typeof(EndGameSignal))]
+    public void OnEndGameSignal() {
+        Hide(isVisible);
+    }
+    #endregion
+
+    #region Private methods
+    /// <summary>
+    /// Input is enabled right away, before any fade-in ends.
+    /// </summary>
+    public void Show(bool animated) {
+        CanvasGroup.blocksRaycasts = true;
+        CanvasGroup.interactable = true;
+        isVisible = true;
+
+        if (animated) {
+            // Fades alpha 0 to 1 and scales from 0.9 to full size.
+            StartCoroutine(Anims.interp(animSpeed, 0, Anims.Modes.EaseOut, (pct) => {
+                if (CanvasGroup != null) CanvasGroup.alpha = pct;
+                DialogTransform.localScale = Vector3.Lerp(Vector3.one * scale, Vector3.one, pct);
+            }));
+        }
+        else {
+            // Stops any running fade so it cannot overwrite the alpha set here.
+            StopAllCoroutines();
+            CanvasGroup.alpha = 1;
+        }
+    }
+
+    public void Hide(bool animated) {
+        // Input is cut at once so the fading dialog takes no taps.
+        CanvasGroup.blocksRaycasts = false;
+        CanvasGroup.interactable = false;
+        isVisible = false;
+
+        if (animated) {
+            StartCoroutine(Anims.interp(animSpeed, 0, Anims.Modes.EaseIn, (pct) => {
+                if (CanvasGroup != null) CanvasGroup.alpha = 1 - pct;
+                DialogTransform.localScale = Vector3.Lerp(Vector3.one, Vector3.one * scale, pct);
+            }, () => {
+                // Scale is reset to full for the next show.
+                this.DialogTransform.localScale = Vector3.one;
+            }));
+        }
+        else {
+            StopAllCoroutines();
+            CanvasGroup.alpha = 0;
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,122 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public class ImageModel
+{
+	private static ImageModel instance;
+
+	private Dictionary<string, Sprite> imageCache = new Dictionary<string, Sprite>();
+
+	/// <summary>
+	/// Created on first use and shared from then on.
+	/// </summary>
+	public static ImageModel Instance => instance ?? (instance = new ImageModel());
+
+	public Sprite getImage(string name)
+	{
+		if (name == string.Empty || name == null)
+		{
+			return null;
+		}
+		if (imageCache.ContainsKey(name))
+		{
+			return imageCache[name];
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Topic images are also written to disk; question images are kept in memory only.
+	/// </summary>
+	public void cacheTopicImages(MonoBehaviour obj, List<string> names)
+	{
+		foreach (string name in names)
+		{
+			if (!checkCachedImage(obj, name))
+			{
+				obj.StartCoroutine(EasyRequest.GetImage(name, delegate(WWW req, string imgName)
+				{
+					cacheImage(req, imgName);
+				}, null));
+			}
+		}
+	}
+
+	public void cacheQuestionImages(MonoBehaviour obj, List<string> names)
+	{
+		foreach (string name in names)
+		{
+			if (!checkCachedImage(obj, name))
+			{
+				obj.StartCoroutine(EasyRequest.GetImage(name, delegate(WWW req, string imgName)
+				{
+					cacheImage(req, imgName, saveToFile: false);
+				}, null));
+			}
+		}
+	}
+
+	private void cacheImage(WWW req, string name, bool saveToFile = true)
+	{
+		if (!(req.texture == null))
+		{
+			Sprite value = Sprite.Create(req.texture, new Rect(0, 0, req.texture.width, req.texture.height), new Vector2(0.5f, 0.5f));
+			imageCache[name] = value;
+			if (saveToFile)
+			{
+				// Slashes are flattened so each name maps to one file in the data folder.
+				// checkCachedImage must use the same mapping.
+				string text = name.Replace("/", "_");
+				string text2 = Application.persistentDataPath + "/" + text;
+				// An existing file is never overwritten.
+				if (!File.Exists(text2))
+				{
+					File.WriteAllBytes(text2, req.bytes);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Returns true as soon as a file is found on disk, but the sprite is added only when the load
+	/// coroutine finishes. Until then getImage returns null.
+	/// </summary>
+	private bool checkCachedImage(MonoBehaviour obj, string name)
+	{
+		if (name == null || name == string.Empty || name == string.Empty)
+		{
+			return false;
+		}
+		if (imageCache.ContainsKey(name))
+		{
+			return true;
+		}
+		string text = name.Replace("/", "_");
+		string text2 = Application.persistentDataPath + "/" + text;
+		if (File.Exists(text2))
+		{
+			obj.StartCoroutine(loadImageFromFile(text2, name));
+			return true;
+		}
+		return false;
+	}
+
+	private IEnumerator loadImageFromFile(string filename, string cacheName)
+	{
+		WWW req = new WWW("file:///" + filename);
+		yield return req;
+		if ((bool)req.texture)
+		{
+			Texture2D mainTexture = new Texture2D(2, 2);
+			req.LoadImageIntoTexture(mainTexture);
+			Sprite value = Sprite.Create(req.texture, new Rect(0, 0, req.texture.width, req.texture.height), new Vector2(0.5f, 0.5f));
+			imageCache[cacheName] = value;
+		}
+		else
+		{
+			UnityEngine.Debug.LogFormat("Error: failed to load an image from fname[{0}] and cacheName[{1}]", filename, cacheName);
+		}
+	}
+}
