@@ -47,7 +47,7 @@ public class AlertDialog : MonoBehaviour
         }
     }
 
-    public void show(bool animated)
+    public void show(bool animated = true)
     {
         this.gameObject.SetActive(true);
 
@@ -72,7 +72,7 @@ public class AlertDialog : MonoBehaviour
         // Reached only on a real show, so a repeat call never restarts the fuses.
         startFuses();
     }
-    public void hide(bool animated)
+    public void hide(bool animated = true)
     {
         if (!this.shown) return;
         this.shown = false;

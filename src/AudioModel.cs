@@ -207,7 +207,7 @@ public class AudioModel : MonoBehaviour
 		return false;
 	}
 
-	public bool PlayDelayed(AudioSource src, float delay)
+	public bool PlayDelayed(AudioSource src, float delay = 0)
 	{
 		if (src == null) return false;
 		if (audioEnabled && (audioVolume > 0)) {
@@ -366,7 +366,7 @@ public class AudioModel : MonoBehaviour
 		TriggerImpact(which, 0);
 	}
 
-	public static void TriggerImpact(Impact which, float delay = 0)
+	public static void TriggerImpact(Impact which = Impact.Light, float delay = 0)
 	{
 		// Does nothing when haptics are off, when no haptic controller exists, or for Impact.None.
 		if (!hapticEnabled || iOSHapticController.instance == null) return;

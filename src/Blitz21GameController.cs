@@ -824,8 +824,8 @@ public class Blitz21GameController : TimedGameController, ICardGameDelegate, IIn
 	{
 		undoTrackClear();
 		// Waits frame by frame until the waste card has settled, so it is not re-parented
-		// mid-animation. The wait never ends if the card never reaches OnStack.
-		while (card.state != PlayingCard.CardState.OnStack)
+		// mid-animation. The wait never ends if the card never comes to rest (Static).
+		while (card.state != PlayingCard.CardState.Static)
 		{
 			yield return null;
 		}

@@ -2,7 +2,6 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Skillz;
 
 /// <summary>
 /// Per-round tournament state. Each scoring method adds its points to the base score and returns

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ziggurat;
 
 /// <summary>
 /// Judges the end of a round from the draw and waste stacks.

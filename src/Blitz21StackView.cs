@@ -56,7 +56,7 @@ public class Blitz21StackView : MonoBehaviour {
     		flareTime, 0f, flareMode));
     }
 
-	public void updateScore(bool animated) {
+	public void updateScore(bool animated = false) {
 		bool hasSplit = false;
 		int sum = stack.blackjackSum(out hasSplit);
 
@@ -95,7 +95,7 @@ public class Blitz21StackView : MonoBehaviour {
 	/// animated disable fades the arrow out before disabling it. The non-animated path applies at
 	/// once and cancels any pending countdown.
 	/// </summary>
-	public void updateHint(bool enabled, bool animated) {
+	public void updateHint(bool enabled, bool animated = true) {
 
 		if (animated) {
 			if (enabled && !hintArrow.enabled) {

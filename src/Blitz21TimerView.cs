@@ -1,4 +1,3 @@
-using MyLibrary;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -208,7 +207,7 @@ public class Blitz21TimerView : GameTimerView {
 		return 1.0f;
 	}
 
-	public void showWild(bool animated) {
+	public void showWild(bool animated = true) {
 		if (animated) {
 			wildIndicator.Activate();
 			StartCoroutine(Anims.fadeIn(wildIndicator, .3f, 0f, Anims.Modes.EaseInOut, null));
@@ -217,7 +216,7 @@ public class Blitz21TimerView : GameTimerView {
 			wildIndicator.Activate();
 		}
 	}
-	public void hideWild(bool animated) {
+	public void hideWild(bool animated = true) {
 		// An indicator that is already hidden is deactivated directly instead of faded.
 		if (animated && wildIndicator.activeInHierarchy) {
 			StartCoroutine(Anims.fadeOut(wildIndicator, .3f, 0, Anims.Modes.EaseInOut, () => {

@@ -754,6 +754,53 @@ public partial class CardStack : MonoBehaviour {
 	public bool topPosition(out Vector3 pos, out Vector3 rot) {
 		return nthPosition(cards.Count - 1, out pos, out rot);
 	}
+	//-----------------------------------------------------| nthPosition() |-----
+	// world position and angles of the n-th card, from baseOffset in the card transform: Flat piles
+	// every card there; Horizontal steps right, Vertical down, by the face-up or face-down offset of
+	// each card below (only the top maxVisibleCards step, the others lie under the first of them;
+	// each gap at or below the card adds gapSize of a step; stackReverse turns the direction);
+	// Fan spreads the cards centred on the stack, each turned by stackAngle from the middle.
+	// An index that is no card of the stack gets the base and returns false.
+	public bool nthPosition(int index, out Vector3 pos, out Vector3 rot) {
+		int count = cards.Count;
+		bool placed = (index >= 0 && index < count);
+		Vector3 local = baseOffset;
+		float angle = 0f;
+		if(placed && style == StackStyle.Fan) {
+			float fromMiddle = index - (count - 1) * 0.5f;
+			local.x += fromMiddle * cardOffsetUpHCur;
+			angle = -fromMiddle * stackAngle;
+		}
+		else if(placed && style != StackStyle.Flat) {
+			bool vertical = (style == StackStyle.Vertical);
+			float up = vertical ? cardOffsetUpVCur : cardOffsetUpHCur;
+			float down = vertical ? cardOffsetDownV : cardOffsetDownH;
+			int first = (maxVisibleCards > 0) ? Mathf.Max(0, count - maxVisibleCards) : 0;
+			float dist = 0f;
+			for(int i = first; i < index; i++) {
+				dist += cards[i].faceUp ? up : down;
+			}
+			if(gaps != null) {
+				foreach(int gap in gaps) {
+					if(gap <= index) {
+						dist += gapSize * up;
+					}
+				}
+			}
+			if(stackReverse) {
+				dist = -dist;
+			}
+			if(vertical) {
+				local.y -= dist;
+			}
+			else {
+				local.x += dist;
+			}
+		}
+		pos = cardTransform.TransformPoint(local);
+		rot = cardTransform.eulerAngles + new Vector3(0f, 0f, angle);
+		return placed;
+	}
 	//-----------------------------------------------------| updateStackOffsetsFan() |-----
 	private bool updateStackOffsetsFan() {
 		int sz = cards.Count;

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using SimpleSignals;
 using TMPro;
-using OneSolitaire;
 
 /// <summary>
 /// Flashes the last seconds of the timer, from 5 down to 1.

@@ -958,7 +958,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			audioModel.PlayRandomPitch(audioModel.pickupCard);
 			yield return new WaitForSeconds(cardReturnDelay);
 		}
-		solver.prepareHandCounting(handStack, flopStack.topCard(false, false));
+		solver.prepareHandCounting(handStack, flopStack.topCard(false, false), false);
 		handSummaryView.gameObject.Activate();
 		handSummaryView.reset();
 		handSummaryView.setModeScoringHand();

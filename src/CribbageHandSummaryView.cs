@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using RenreNor;
-using RenreNor.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

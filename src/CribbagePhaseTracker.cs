@@ -1,6 +1,4 @@
 using UnityEngine;
-using RenreNor;
-using RenreNor.UI;
 using TMPro;
 using UnityEngine.UI;
 using System.Collections;

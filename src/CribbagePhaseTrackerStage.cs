@@ -1,5 +1,3 @@
-using RenreNor;
-using RenreNor.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -81,26 +81,26 @@ public class GameSimModelKlondike
 		for (int i = 0; i < num; i++)
 		{
 			simCards[i].copy(deck.cardAt(i));
-			simDraw.addCard(simCards[i], pushBottom: true);
+			simDraw.addCard(simCards[i], forced: true);
 		}
 		drawCards = drawCardsNew;
 		// Each round deals one face-up card to column j and one face-down card to every column to
 		// its right. Column k ends with k+1 cards, 28 in all.
 		for (int j = 0; j < simTable.Length; j++)
 		{
-			SimCard simCard = simDraw.topCard();
+			SimCard simCard = simDraw.topCard(removeCard: true);
 			if (simCard != null)
 			{
 				simCard.faceUp = true;
-				simTable[j].addCard(simCard, pushBottom: true);
+				simTable[j].addCard(simCard, forced: true);
 			}
 			for (int k = j + 1; k < simTable.Length; k++)
 			{
-				simCard = simDraw.topCard();
+				simCard = simDraw.topCard(removeCard: true);
 				if (simCard != null)
 				{
 					simCard.faceUp = false;
-					simTable[k].addCard(simCard, pushBottom: true);
+					simTable[k].addCard(simCard, forced: true);
 				}
 			}
 		}
@@ -188,7 +188,7 @@ public class GameSimModelKlondike
 		{
 			SimCardStack simCardStack = simTable[i];
 			nextStack = i;
-			SimCard simCard = simCardStack.topCard(peek: false);
+			SimCard simCard = simCardStack.topCard();
 			// The foundation is tried first for each column top, and the card exposed beneath it
 			// is flipped.
 			if (!skipFoundation && simToFoundation(simCard, performAction: true) >= 0)
@@ -228,7 +228,7 @@ public class GameSimModelKlondike
 				}
 				else
 				{
-					SimCard simCard3 = simTable[num].topCard(peek: false);
+					SimCard simCard3 = simTable[num].topCard();
 					if (simCard3 != null)
 					{
 						moveType = MoveType.TableToTable;
@@ -249,7 +249,7 @@ public class GameSimModelKlondike
 
 	private MoveType simWasteMove()
 	{
-		SimCard simCard = simWaste.topCard(peek: false);
+		SimCard simCard = simWaste.topCard();
 		int num = simToFoundation(simCard, performAction: true);
 		if (num >= 0)
 		{
@@ -269,7 +269,7 @@ public class GameSimModelKlondike
 	{
 		for (int i = 0; i < drawCards; i++)
 		{
-			SimCard simCard = simDraw.topCard();
+			SimCard simCard = simDraw.topCard(removeCard: true);
 			if (simCard != null)
 			{
 				simCard.faceUp = true;
@@ -337,7 +337,7 @@ public class GameSimModelKlondike
 		{
 			bool flag = false;
 			SimCardStack simCardStack = simFoundation[num];
-			SimCard simCard = simCardStack.topCard(peek: false);
+			SimCard simCard = simCardStack.topCard();
 			if (simCard != null)
 			{
 				for (int i = 0; i < simTable.Length; i++)

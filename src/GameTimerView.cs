@@ -404,7 +404,7 @@ public class GameTimerView : MonoBehaviour
     /// Sets the score to the given value and optionally
     /// touches point specified.
     /// </summary>
-        public float setScore(float newScore, bool animated, string reason = "")
+        public float setScore(float newScore, bool animated = false, string reason = "")
         {
             return setScore(newScore, animated, Vector3.zero, reason);
         }
@@ -557,7 +557,7 @@ public class GameTimerView : MonoBehaviour
     /// if the ref screenpoint is too close in time
     /// then the GUI text next to star will just update also
     /// </summary>
-    protected void spawnScoreDeltaEffect(float delta, Vector3 fromPos, string reason)
+    protected void spawnScoreDeltaEffect(float delta, Vector3 fromPos, string reason = "")
     {
         string deltaText = string.Empty;
 

@@ -24,7 +24,7 @@ public class GolfStreakView : MonoBehaviour {
     prefabPool.warmupPrefabPool(bonusPrefab, 4);
   }
 
-  public void reset(bool animated) {
+  public void reset(bool animated = false) {
     streak = 0;
     streakLabel.text = "-";
   }
@@ -32,7 +32,7 @@ public class GolfStreakView : MonoBehaviour {
   /// <summary>
   /// Zero or negative streaks show "-", the same as reset.
   /// </summary>
-  public void setStreak(int newStreak, bool animated) {
+  public void setStreak(int newStreak, bool animated = false) {
     this.streak = newStreak;
     if (streak <= 0) {
       streakLabel.text = "-";

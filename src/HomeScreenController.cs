@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using TMPro;
-using MathUtil;
 
 /// <summary>
 /// Home screen controller. Picks which panels to show for the active game config and for

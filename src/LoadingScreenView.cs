@@ -56,7 +56,7 @@ public class LoadingScreenView : MonoBehaviour
     /// Returns how long the exit will take, so callers can wait for it; 0 when no instance exists
     /// or it was not shown.
     /// </summary>
-    public static float Hide(bool animated)
+    public static float Hide(bool animated = true)
     {
         if (Instance != null)
             return Instance.hideInstance(animated);

@@ -281,7 +281,7 @@ public class PlayingCard :
 	public void setOrigin(CardStack stack) {
 		originStack = stack;
 	}
-	public void showFace(bool animated, bool yaxis = false, bool ccw = false, float delay = 0f) {
+	public void showFace(bool animated = true, bool yaxis = false, bool ccw = false, float delay = 0f) {
 		if (faceUp == true) {
 			return;
 		}
@@ -309,7 +309,7 @@ public class PlayingCard :
 			updateShadow();
 		}
 	}
-	public void hideFace(bool animated, bool yaxis = false, bool ccw = false, float delay = 0f) {
+	public void hideFace(bool animated = false, bool yaxis = false, bool ccw = false, float delay = 0f) {
 		if (faceUp == false) {
 			return;
 		}
@@ -657,7 +657,7 @@ public class PlayingCard :
 		}
 		return false;
 	}
-	public void setSecondaryHighlight(bool isMuggins) {
+	public void setSecondaryHighlight(bool isMuggins = true) {
 		if (secondaryHighlight == null) {
 			secondaryHighlight = isMuggins ? VisibleCards.instance.getHighlightMuggins() : VisibleCards.instance.getHighlightSecondary();
 			if (secondaryHighlight != null) {

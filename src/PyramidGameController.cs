@@ -368,7 +368,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
         timerReset();
 
         solGame.resetScore();
-        timerView.setScore(solGame.score, showAnimation: false);
+        timerView.setScore(solGame.score, animated: false);
 
         // Input and the timer start only after the last table card has been sent, so the player
         // cannot act during the deal.
@@ -478,7 +478,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
         if (drawStack.numCards() <= 0) {
             undoTrackRedraw();
             solGame.scoreWasteToHand();
-            timerView.setScore(solGame.score, showAnimation: true);
+            timerView.setScore(solGame.score, animated: true);
             redrawWasteCards(true);
         }
         else {
@@ -528,7 +528,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
             // trigger face animation and move to waste stack position
             // Pickup from wherever left it to make sure axis aligns correctly
             card.pickup(inPlayPanel.transform);
-            card.dropAndFlip(wasteStack, delay, faceUp: true);
+            card.dropAndFlip(wasteStack, delay, endFaceUp: true);
             card.allowRaycasts(true);
 
             // Add next card delay
@@ -854,7 +854,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
         }
 
         dragStack.requestReorder();
-        dragStack.updateCards(updateTransforms:false, forceOutline:false);
+        dragStack.updateCards(0, false);
 
         showHighlight = true;
 
@@ -1010,7 +1010,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
 
         // Score the pair of cards
         solGame.scorePair(c1, c2);
-        timerView.setScore(solGame.score, showAnimation: true, worldPos: c1.mTransform.position);
+        timerView.setScore(solGame.score, animated: true, atPos: c1.mTransform.position);
     }
 
     private bool foundationStackOpen(PlayingCard card) {
@@ -1134,7 +1134,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
 
                 solGame.scorePair(card, null);
 
-                timerView.setScore(solGame.score, showAnimation: true, worldPos: card.mTransform.position);
+                timerView.setScore(solGame.score, animated: true, atPos: card.mTransform.position);
 
                 selectCard();
 
@@ -1475,7 +1475,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
         updateCardsMoved();
         selectCard();
 
-        timerView.setScore(solGame.score, showAnimation: true);
+        timerView.setScore(solGame.score, animated: true);
 
         lastAction = UndoAction.None;
         undoBtn.interactable = false;
@@ -1659,7 +1659,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
             updateSolvedCards();
             solGame.scoreGameDone();
 
-            timerView.setScore(solGame.score, showAnimation: true, worldPos: tableStacks[0].mTransform.position);
+            timerView.setScore(solGame.score, animated: true, atPos: tableStacks[0].mTransform.position);
             inputPause();
             timerPause();
 
@@ -1754,7 +1754,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
         updateSolvedCards();
         // The time bonus is added before the score is shown and saved, so both include it.
         solGame.scoreBonusTime(timeNow, timeMax);
-        timerView.setScore(solGame.score, showAnimation: true, worldPos: timerView.getTimerPosition());
+        timerView.setScore(solGame.score, animated: true, atPos: timerView.getTimerPosition());
 
         // Game is officially done
         gameDone = true;
@@ -1854,7 +1854,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
 
         // Score the remaining card
         solGame.scoreCardRemain();
-        timerView.setScore(solGame.score, showAnimation: true, worldPos: card.mTransform.position);
+        timerView.setScore(solGame.score, animated: true, atPos: card.mTransform.position);
     }
 
     IEnumerator solveToFoundation() {
@@ -1907,7 +1907,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
             });
         }
         else {
-            TransitionView.LoadScene(withLoader: true, scene: AppModel.HomeScene, blackout: Colors.black());
+            TransitionView.LoadScene(true, AppModel.HomeScene, Colors.black());
         }
     }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using SimpleSignals;
-using Freecell;
 
 public class SharedSignalsInitializer : MonoBehaviour {
 
@@ -15,7 +14,7 @@ public class SharedSignalsInitializer : MonoBehaviour {
 			// Only the Freecell config registers signals here; any other config leaves the manager
 			// unset.
 			if (gameConfig == AppModel.GameConfig.Freecell) {
-				GlobalContext.RegisterSignals(new FreecellSignals());
+				GlobalContext.RegisterSignals(new SignalContextCommon());
 			}
 		}
 	}

@@ -20,6 +20,7 @@ public class SignalContextCommon : SignalContext {
 		RegisterSignal(typeof(RequestSettingsSignal));
 		RegisterSignal(typeof(RequestHelpStepsSignal));
 		RegisterSignal(typeof(HelpStepsCompleteSignal));
+		RegisterSignal(typeof(TimerCountdownSignal));
 
 	}
 }

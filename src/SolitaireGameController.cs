@@ -332,7 +332,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
 
             PlayingCard obj = dealCard(card);
             if ( obj == null) { done = true; break; }
-            obj.hideFace(false, false, delayTime: 0f);
+            obj.hideFace(false, false, delay: 0f);
             drawStack.addCard(obj);
             obj.pickup(inPlayPanel.transform);
             obj.drop(drawStack, false);
@@ -356,7 +356,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         {
             int moves = 0;
             int solved = 0;
-            simulator.checkDeckSolvable(game.drawCards, deck, out moves, out solved);
+            simulator.checkDeckSolvable(game.drawCards, deck, ref moves, ref solved);
 
             if (moves < game.minDeckMoves
                 || solved < game.minCardsSolved
@@ -374,18 +374,18 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
                 // get.
                 for (int stackIndex = 0; stackIndex < tableStacks.Length; stackIndex++)
                 {
-                    PlayingCard obj = drawStack.topCard();
+                    PlayingCard obj = drawStack.topCard(true, true);
                     if (obj != null)
                     {
-                        obj.showFace(false, false, delayTime: 0f);
+                        obj.showFace(false, false, delay: 0f);
                         tableStacks[stackIndex].addCard(obj, true, true);
                     }
                     for (int row = stackIndex + 1; row < tableStacks.Length; row++)
                     {
-                        obj = drawStack.topCard();
+                        obj = drawStack.topCard(true, true);
                         if (obj != null)
                         {
-                            obj.hideFace(false, false, delayTime: 0f);
+                            obj.hideFace(false, false, delay: 0f);
                             tableStacks[row].addCard(obj, true, true);
                         }
                     }
@@ -411,7 +411,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
 
             foreach (PlayingCard card in drawStack.cards)
             {
-                card.hideFace(false, false, 0);
+                card.hideFace(false, false, delay: 0);
             }
 
             drawStack.sortToDeck(deck);
@@ -500,7 +500,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
                 pc = drawStack.topCard();
                 if (pc != null) 
                 { 
-                    pc.hideFace(false, false, delayTime: 0f);
+                    pc.hideFace(false, false, delay: 0f);
                     tableStacks[row].addCard(pc);
                     pc.pickup(inPlayPanel.transform);
                     pc.drop(tableStacks[row], true);
@@ -693,12 +693,12 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         float delay = 0f;
         for (int index = 0; index < num; index++)
         {
-            PlayingCard card = drawStack.topCard();
+            PlayingCard card = drawStack.topCard(true);
             if (card == null)
             {
                 break;
             }
-            wasteStack.addCard(card, true, isWaste:true);
+            wasteStack.addCard(card, true);
             card.allowRaycasts(true);
             numCards += 1;
         }
@@ -755,7 +755,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
 
         for (int index = 0; index < num; index++)
         {
-            PlayingCard card = wasteStack.topCard();
+            PlayingCard card = wasteStack.topCard(true);
             if (card == null)
             {
                 break;
@@ -795,7 +795,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         bool done = false;
         do
         {
-            card = wasteStack.topCard();
+            card = wasteStack.topCard(true);
             if (card == null)
             {
                 done = true;
@@ -854,7 +854,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
             }
             else
             {
-                card.showFace(false, false, delayTime: 0f);
+                card.showFace(false, false, delay: 0f);
                 wasteStack.addCard(card, false);
                 card.pickup(inPlayPanel.transform);
                 card.drop(wasteStack, false);
@@ -875,7 +875,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
             }
             else
             { 
-                card.hideFace(false, false, delayTime: 0f);
+                card.hideFace(false, false, delay: 0f);
                 card.allowRaycasts(true);
                 drawStack.addCard(card);
                 card.pickup(inPlayPanel.transform);

@@ -1,4 +1,3 @@
-using Quabevia.iOSNative;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -876,7 +875,7 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
 			undoTrackSolveStack();
 
 			game.scoreStackClear();
-			golfTimerView.setScoreWithStackBonus(game.score, card.mTransform.position, game.solvedStacks - 1);
+			golfTimerView.setScoreWithStackBonus(game.score, card.mTransform.position, game.solvedStacks - 1, false);
 		}
 
 		// update the score

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VelnetoSystem;
 
 /// <summary>
 /// Checks TriPeaks end states against the stacks handed in by setupStacks; every check assumes

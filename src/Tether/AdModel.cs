@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 namespace Tether {
-    public class AdModel {
+    public class AdModel : IAdDisplayDelegate {
         public static bool adsDisabled;
 
         private static AdModel _instance = null;

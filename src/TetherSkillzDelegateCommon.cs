@@ -1,14 +1,18 @@
 using SkillzSDK;
 using UnityEngine.SceneManagement;
 
-public class TetherMatchDelegate : SkillzMatchDelegate {
+public class TetherSkillzDelegateCommon : SkillzMatchDelegate {
+    // the delegate handed to SkillzCrossPlatform.LaunchSkillz, and the match it last began
+    public static readonly TetherSkillzDelegateCommon instance = new TetherSkillzDelegateCommon();
+    public static Match lastMatchInfo;
+
     /// <summary>
     /// Keeps the match info for shared use before loading the game scene for the active config.
     /// </summary>
     public void OnMatchWillBegin(Match matchInfo) {
         TetherSkillzDelegateCommon.lastMatchInfo = matchInfo;
 
-        SceneManager.LoadScene(AppModel.GameScene(AppModel.ActiveConfig));
+        SceneManager.LoadScene(AppModel.gameSceneForMode(AppModel.ActiveConfig));
     }
 
     /// <summary>

@@ -1,0 +1,7 @@
+/// <summary>
+/// Told when a paged scroll view settles on a page.
+/// </summary>
+public interface IPagedScrollDelegate
+{
+	void pageUpdated(int page);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Asked by the pause view to close it.
+/// </summary>
+public interface IPauseViewDelegate
+{
+	void hidePauseView();
+}

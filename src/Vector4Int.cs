@@ -1,0 +1,55 @@
+/// <summary>
+/// Four ints, a to d (four card indices); the indexer reads and writes them in that order.
+/// </summary>
+public struct Vector4Int {
+	public int a;
+	public int b;
+	public int c;
+	public int d;
+
+	public static Vector4Int zero { get { return new Vector4Int(0, 0, 0, 0); } }
+
+	public Vector4Int(int a, int b, int c, int d) {
+		this.a = a;
+		this.b = b;
+		this.c = c;
+		this.d = d;
+	}
+
+	public int this[int i] {
+		get {
+			switch (i) {
+			case 0: return a;
+			case 1: return b;
+			case 2: return c;
+			case 3: return d;
+			default: throw new System.IndexOutOfRangeException();
+			}
+		}
+		set {
+			switch (i) {
+			case 0: a = value; break;
+			case 1: b = value; break;
+			case 2: c = value; break;
+			case 3: d = value; break;
+			default: throw new System.IndexOutOfRangeException();
+			}
+		}
+	}
+
+	public static bool operator ==(Vector4Int l, Vector4Int r) {
+		return l.a == r.a && l.b == r.b && l.c == r.c && l.d == r.d;
+	}
+
+	public static bool operator !=(Vector4Int l, Vector4Int r) {
+		return !(l == r);
+	}
+
+	public override bool Equals(object o) {
+		return o is Vector4Int && this == (Vector4Int)o;
+	}
+
+	public override int GetHashCode() {
+		return System.HashCode.Combine(a, b, c, d);
+	}
+}
