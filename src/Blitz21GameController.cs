@@ -133,7 +133,6 @@ public class Blitz21GameController : TimedGameController, ICardGameDelegate, IIn
 		// cardH.
 		spawnCards();
 
-		showInstructions = false;
 		if (showInstructions)							// needs to happen since the view before as the UI is drawn
 		{
 			viewHelp(true);
@@ -477,7 +476,8 @@ public class Blitz21GameController : TimedGameController, ICardGameDelegate, IIn
 		else
 		{
 			PlayingCard lastCard = wasteStack.topCard(false);
-			if (lastCard != null)
+			// After a placement the top is an earlier discard, already counted.
+			if (lastCard != null && lastCard.moveable)
 			{
 				lastCard.setMoveable(false, true);
 				game.discards++;

@@ -770,6 +770,8 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		}
 		audioModel.PlayRandomPitch(audioModel.dropCard);
 		AudioModel.TriggerImpact(AudioModel.Impact.Light);
+		// Leaving the pile turned its next card up (PlayingCard.drop flips the old stack's top).
+		playingCard.hideFace();
 		stack.addCard(playingCard);
 		playingCard.pickup(animationPanel);
 		playingCard.drop(stack, true);
@@ -778,8 +780,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 	}
 
 	/// <summary>
-	/// Same source order as drawCardToStack, but the card goes face down, so it is out of play for
-	/// the round.
+	/// Same source order as drawCardToStack; the card is out of play for the round.
 	/// </summary>
 	private bool burnDrawCard(CardStack stack)
 	{
@@ -1219,8 +1220,8 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 	/// <summary>
 	/// Next pressed while counting. Reaching 71 ends the game with the score clamped to the peg
 	/// board. Otherwise any missed combination triggers muggins before play continues. The next
-	/// step is crib counting if a crib exists, then a new round while the draw pile has cards, then
-	/// the end of the game.
+	/// step is crib counting if a crib exists, then a new round while the draw pile has cards and
+	/// stageMax is not reached, then the end of the game.
 	/// </summary>
 	private void requestNextCountingCrib()
 	{
@@ -1261,7 +1262,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 					return;
 				}
 				handSummaryView.hide();
-				if (drawStack.numCards() > 0)
+				if (drawStack.numCards() > 0 && game.stage < game.stageMax)
 				{
 					StartCoroutine(finishRound());
 				}
@@ -1283,7 +1284,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			return;
 		}
 		handSummaryView.hide();
-		if (drawStack.numCards() > 0)
+		if (drawStack.numCards() > 0 && game.stage < game.stageMax)
 		{
 			StartCoroutine(finishRound());
 		}
@@ -2167,9 +2168,9 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			clearSelection = true;
 			break;
 		// Undo during discard gives up the round: the next round is dealt, or the game ends if the
-		// draw pile is empty.
+		// draw pile is empty or the final round (stageMax) is reached.
 		case State.DiscardingCrib:
-			if (drawStack.numCards() > 0)
+			if (drawStack.numCards() > 0 && game.stage < game.stageMax)
 			{
 				StartCoroutine(finishRound());
 			}

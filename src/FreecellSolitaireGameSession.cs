@@ -39,7 +39,7 @@ public class FreecellSolitaireGameSession : GameSession
         /// <summary> Sets active parameters for card scoring </summary>
 
         // Accept round time parameter, and sub in scoring if negative
-        roundTimeDefault = (paramRoundTime > 0 ? paramRoundTime : roundTimeDefault);
+        roundTime = (paramRoundTime > 0 ? paramRoundTime : roundTimeDefault);
         scorePtsFoundationPerValue = paramScorePtsFoundationPerValue >= 0 ? paramScorePtsFoundationPerValue : scorePtsFoundationPerValueDefault;
         scorePtsFoundationPerFace = paramScorePtsFoundationPerFace >= 0 ? paramScorePtsFoundationPerFace : scorePtsFoundationPerFaceDefault;
         scorePtsTableToFoundation = paramScorePtsTableToFoundation >= 0 ? paramScorePtsTableToFoundation : scorePtsTableToFoundationDefault;

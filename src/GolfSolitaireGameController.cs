@@ -383,7 +383,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 		int cnt = 0;
 		float drawDelay = 0;
 		for (int i = 0; i < num; ++i) {
-			PlayingCard pc = drawStack.topCard ();
+			PlayingCard pc = drawStack.topCard (true);
 			if (pc == null) {
 				break;
 			}
@@ -441,7 +441,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 		int cnt = 0;
 		float drawDelay = 0;
 		for (int i = 0; i < num; ++i) {
-			PlayingCard pc = wasteStack.topCard ();
+			PlayingCard pc = wasteStack.topCard (true);
 			if (pc == null) {
 				break;
 			}

@@ -1356,9 +1356,6 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
 
     private void undoMoveStack(CardStack moveStack, CardStack fromStack, CardStack toStack) {
         audioModel.PlayRandomPitch(audioModel.moveStack);
-        // undoMoveStack also lowers clearedStacks, even though moving a stack has no clearStack++
-        // on the forward path.
-        solGame.clearedStacks--;
 
         PlayingCard deselectCard = fromStack.topCard();
         if (deselectCard != null) {
@@ -1458,6 +1455,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
         break;
         case UndoAction.RedrawWaste:
             solGame.undoScore(undoScore);
+            solGame.undoRedraw();
             undoRedraw();
         break;
         case UndoAction.MoveStack:

@@ -481,11 +481,11 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         // ends up holding i+1 cards.
         for (int stackIndex = 0; stackIndex < tableStacks.Length; stackIndex++) 
         {
-            PlayingCard pc = drawStack.topCard();
+            PlayingCard pc = drawStack.topCard(true);
             if (pc != null)  
             {               
                 pc.showFace(true, true);       
-                tableStacks[stackIndex].addCard(pc);
+                tableStacks[stackIndex].addCard(pc, true);
                 pc.pickup(inPlayPanel.transform);
                 pc.drop(tableStacks[stackIndex], true);
 
@@ -497,11 +497,11 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
 
             for (int row = stackIndex + 1; row < tableStacks.Length; row++)
             { 
-                pc = drawStack.topCard();
+                pc = drawStack.topCard(true);
                 if (pc != null) 
                 { 
                     pc.hideFace(false, false, delay: 0f);
-                    tableStacks[row].addCard(pc);
+                    tableStacks[row].addCard(pc, true);
                     pc.pickup(inPlayPanel.transform);
                     pc.drop(tableStacks[row], true);
                     
@@ -726,7 +726,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         {
             PlayingCard card = wasteStack.cards[index];
             card.pickup(inPlayPanel.transform);
-            card.dropAndFlip(wasteStack, delay);
+            card.dropAndFlip(wasteStack, delay, true);
             delay += drawCardDelay;
         }
         // Walking from the top down and calling SetAsLastSibling on each card puts the lowest new

@@ -75,9 +75,7 @@ public class SolitaireGameSession : GameSession
                                    int paramMinDeckMoves)
     {
         drawCards = paramDrawCards > 0 ? paramDrawCards : drawCardsDefault;
-        // The round time goes into roundTimeDefault here, not roundTime, so it applies when
-        // setDefaultParams copies it across.
-        roundTimeDefault = paramRoundTime > 0 ? paramRoundTime : roundTimeDefault;
+        roundTime = paramRoundTime > 0 ? paramRoundTime : roundTimeDefault;
         scorePtsFoundationPerValue = paramScorePtsFoundationPerValue >= 0 ? paramScorePtsFoundationPerValue : scorePtsFoundationPerValueDefault;
         scorePtsFoundationPerFace = paramScorePtsFoundationPerFace >= 0 ? paramScorePtsFoundationPerFace : scorePtsFoundationPerFaceDefault;
         scorePtsTableToFoundation = paramScorePtsTableToFoundation >= 0 ? paramScorePtsTableToFoundation : scorePtsTableToFoundationDefault;

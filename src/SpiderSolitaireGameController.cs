@@ -289,7 +289,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
       for (int i = 0; i < 6; i++) {
         deck.addSuit (Card.Suit.Spades);
       }
-      deck.shuffle ();
+      deck.shuffle (0);
     }
   }
 
@@ -312,7 +312,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
   }
 
   public void shuffleAndDeal() {
-    deck.shuffle (1, -1);
+    deck.shuffle (0, -1);
 
     resetAllCards ();
     StartCoroutine(delayedDeal(0f));
@@ -352,7 +352,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
         PlayingCard pc = dealStack.topCard(true);
         if (pc != null) {
           pc.hideFace (false);
-          stack.addCard(pc);
+          stack.addCard(pc, true);
           pc.pickup(inPlayPanel.transform);
           pc.drop(stack);
           yield return drawWait;
@@ -365,7 +365,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
       PlayingCard pc = dealStack.topCard(true);
       if (pc != null) {
         pc.hideFace (false);
-        tableStacks[stackIndex].addCard(pc);
+        tableStacks[stackIndex].addCard(pc, true);
         pc.pickup(inPlayPanel.transform);
         pc.drop(tableStacks[stackIndex]);
         yield return drawWait;
@@ -377,7 +377,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
       PlayingCard pc = dealStack.topCard(true);
       if (pc != null) {
         pc.showFace(true, true, true);
-        tableStacks[stackIndex].addCard(pc);
+        tableStacks[stackIndex].addCard(pc, true);
         pc.pickup(inPlayPanel.transform);
         pc.drop(tableStacks[stackIndex]);
         yield return drawWait;
@@ -424,9 +424,9 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
           break;
         }
         AudioModel.TriggerImpact (AudioModel.Impact.Light);
-        stack.addCard(pc);
+        stack.addCard(pc, true);
         pc.pickup(inPlayPanel.transform);
-        pc.dropAndFlip (stack, cardDelay);
+        pc.dropAndFlip (stack, cardDelay, true);
         cardDelay += drawCardDelay;
 
         // show face up if it's the top card of the stack
@@ -1241,7 +1241,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
       inputPause();
       timerPause ();
       timerView.spawnGameComplete();
-      confirmEndGame(1);
+      confirmEndGame(3);
     } else if (solver.checkGameCanAutoSolve()) {
       inputPause();
       timerPause ();

@@ -51,9 +51,7 @@ public class SpiderSolitaireGameSession : GameSession
                                    float paramScorePtsUndoFlipCost)
     {
         suits = paramSuits > 0 ? paramSuits : suitsDefault;
-        // As in klondike, the round time goes into roundTimeDefault and is used when
-        // setDefaultParams runs.
-        roundTimeDefault = paramRoundTime > 0 ? paramRoundTime : roundTimeDefault;
+        roundTime = paramRoundTime > 0 ? paramRoundTime : roundTimeDefault;
         scorePtsSolvedStack = paramScorePtsSolvedStack >= 0 ? paramScorePtsSolvedStack : scorePtsSolvedStackDefault;
         scorePtsGameDone = paramScorePtsGameDone >= 0 ? paramScorePtsGameDone : scorePtsGameDoneDefault;
         scorePtsTableFlip = paramScorePtsTableFlip >= 0 ? paramScorePtsTableFlip : scorePtsTableFlipDefault;

@@ -778,7 +778,7 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
 			audioModel.PlayRandomPitch(audioModel.shakeCard);
 			card.shake();
 		}
-		else if (card.parentStack.isTop(card))
+		else if (card.parentStack.isTop(card) && card.moveable)
 		{
 			PlayingCard wasteCard = wasteStack.topCard();
 			if (canPairCards(card, wasteCard))

@@ -160,8 +160,9 @@ public class TriPeaksSolitaireGameSession : GameSession {
 
     private float computeSolvedCardScale()
     {
-        // 35 solved cards gives the full time bonus; fewer scale it down, e.g. 14 cards gives 0.4.
-        float calcMaxCards = 35;
+        // 28 solved cards (the whole table) gives the full time bonus; fewer scale it down, e.g. 14
+        // cards gives 0.5.
+        float calcMaxCards = 28;
         float solvedScale = Mathf.Clamp01(solvedCards / calcMaxCards);
 
         return solvedScale;
@@ -170,7 +171,7 @@ public class TriPeaksSolitaireGameSession : GameSession {
     public float computeTimeBonus(float timeRemain, float timeMax)
     {
         float solvedScale = computeSolvedCardScale();
-        // With defaults, 14 cards and 60 seconds left gives 0.4 * 60 * 4 = 96. timeMax is not
+        // With defaults, 14 cards and 60 seconds left gives 0.5 * 60 * 4 = 120. timeMax is not
         // used.
         scoreFromTime = solvedScale * timeRemain * scorePtsTimeRemain;
         return scoreFromTime;

@@ -9,6 +9,7 @@ public class PrefabPoolTests
 		EngineHost.Reset();
 		Transform parent = new GameObject("parent").transform;
 		GameObject prefab = new GameObject("prefab");
+		EngineHost.MakePrefab(prefab);
 		PrefabPool pool = new PrefabPool(parent);
 		pool.warmupPrefabPool(prefab);
 

@@ -1,6 +1,6 @@
 // Stands in for the Skillz SDK types (namespace SkillzSDK) the project uses.
 namespace SkillzSDK {
-	public enum Environment { Sandbox, Production }
+	public enum Environment { Production }
 
 	public class Match {
 		public bool? IsCash;

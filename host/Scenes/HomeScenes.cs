@@ -1,0 +1,63 @@
+using System.Linq;
+using UnityEngine;
+
+public static partial class Scenes {
+	/// <summary>
+	/// The home scenes: the HomeScreenController over the whole screen with one panel for each
+	/// game it can show (the config picks), and the title animation of the Blitz, Poker and
+	/// Cribbage builds.
+	/// </summary>
+	static void Home(string scene) {
+		HomeScreenController home = SceneBuilder.Add<HomeScreenController>("HomeScreenController");
+		Transform root = SceneBuilder.Stretch(home);
+		home.klondikePanels = SceneBuilder.Objects("klondikePanels", 1, root);
+		home.spiderPanels = SceneBuilder.Objects("spiderPanels", 1, root);
+		home.pyramidPanels = SceneBuilder.Objects("pyramidPanels", 1, root);
+		home.freecellPanels = SceneBuilder.Objects("freecellPanels", 1, root);
+		home.triPeaksPanels = SceneBuilder.Objects("triPeaksPanels", 1, root);
+		home.golfPanels = SceneBuilder.Objects("golfPanels", 1, root);
+		home.blitz21Panels = SceneBuilder.Objects("blitz21Panels", 1, root);
+		SceneBuilder.Fill(home);
+
+		if (scene == "homeSceneBlitz") {
+			BlitzHomeAnimator blitz = SceneBuilder.Add<BlitzHomeAnimator>("BlitzHomeAnimator", root);
+			blitz.cards = transforms("cards", 2, blitz.transform);
+			blitz.numbers = transforms("numbers", 2, blitz.transform);
+			blitz.letters = transforms("letters", 5, blitz.transform);
+			SceneBuilder.Fill(blitz);
+		} else if (scene == "homeScenePoker") {
+			PokerHomeAnimator poker = SceneBuilder.Add<PokerHomeAnimator>("PokerHomeAnimator", root);
+			poker.letterTexas = SceneBuilder.Objects("letterTexas", 5, poker.transform);
+			poker.letterSolitaire = SceneBuilder.Objects("letterSolitaire", 9, poker.transform);
+			poker.pokerCards = SceneBuilder.Objects("pokerCards", 2, poker.transform);
+			poker.bulletImages = Enumerable.Range(0, 4).Select(i => SceneBuilder.Sprite("bulletImages[" + i + "]")).ToArray();
+			poker.bulletColors = new[] { Color.white, Color.white, Color.white, Color.white };
+			SceneBuilder.Fill(poker);
+		} else if (scene == "homeSceneCribbage") {
+			CribbageHomeCardAnimator cards = SceneBuilder.Add<CribbageHomeCardAnimator>("CribbageHomeCardAnimator", root);
+			cards.cards = SceneBuilder.Array<HomeCard>("cards", 5, cards.transform);
+			cards.referencePosUp = transforms("referencePosUp", 5, cards.transform);
+			cards.spriteC = sprites("spriteC");
+			cards.spriteD = sprites("spriteD");
+			cards.spriteH = sprites("spriteH");
+			cards.spriteS = sprites("spriteS");
+			cards.handStrings = new[] { "5H,5C,5S,JD,5D", "7H,8C,8S,9D,AC" };
+			SceneBuilder.Fill(cards);
+			cards.loadHands();
+			CribbageHomePegAnimator pegs = SceneBuilder.Add<CribbageHomePegAnimator>("CribbageHomePegAnimator", root);
+			pegs.pegsR = transforms("pegsR", 2, pegs.transform);
+			pegs.pegsB = transforms("pegsB", 2, pegs.transform);
+			pegs.pathR = transforms("pathR", 16, pegs.transform);
+			pegs.pathB = transforms("pathB", 16, pegs.transform);
+			SceneBuilder.Fill(pegs);
+		}
+	}
+
+	static Transform[] transforms(string name, int count, Transform parent) {
+		return SceneBuilder.Objects(name, count, parent).Select(go => go.transform).ToArray();
+	}
+
+	static Sprite[] sprites(string name) {
+		return Enumerable.Range(0, 13).Select(i => SceneBuilder.Sprite(name + "[" + i + "]")).ToArray();
+	}
+}
