@@ -6,7 +6,8 @@ public static partial class Scenes {
 	/// pyramidSolitaireScene: the controller over the whole screen; seven row grids, each as wide as
 	/// its cards and half a card below the row above, holding the 28 table places in pyramid order;
 	/// below them one grid with the draw pile, the waste, a spacer and the free (foundation) place.
-	/// The clear sounds are indexed by the clear count, so there is one for each card.
+	/// The clear sounds are indexed by the clear count, so there is one for each card. The dialogs and
+	/// the summary start hidden.
 	/// </summary>
 	static void Pyramid() {
 		PyramidGameController game = SceneBuilder.Add<PyramidGameController>("PyramidGameController");
@@ -38,6 +39,9 @@ public static partial class Scenes {
 		game.audioModel.clearStack = SceneBuilder.Array<AudioSource>("clearStack", 52, game.audioModel.transform);
 		SceneBuilder.Fill(game.audioModel);
 		SceneBuilder.Fill(game);
+		game.endGameDialog.gameObject.SetActive(false);
+		game.pauseGameDialog.gameObject.SetActive(false);
+		game.scoreSummaryView.gameObject.SetActive(false);
 		Help(game.helpView);
 	}
 }

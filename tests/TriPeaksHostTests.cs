@@ -1,0 +1,50 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TriPeaksHostTests
+{
+	static CardStack pairing(TriPeaksSolitaireGameController game, PlayingCard card)
+	{
+		return game.tableStacks.FirstOrDefault(s => s.numCards() > 0 && s.topCard().moveable && game.canPairCards(s.topCard(), card));
+	}
+
+	[Fact]
+	public void ARoundDealsKeepsCoveredCardsTurnsUncoveredOnesDrawsUndoesAndEndsInTheSummary()
+	{
+		PlayerPrefs.FilePath = null;
+		HostApp.Start(AppModel.GameConfig.TriPeaks, false);
+		UnityEngine.Random.InitState(3);
+		HostApp.Execute("press HomeScreenController.PlayCurrent");
+		HostApp.Execute("press InstructionsView.hideInstructions");
+		HostApp.Wait(4f);
+		TriPeaksSolitaireGameController game = TriPeaksSolitaireGameController.instance;
+		Assert.Equal(Enumerable.Range(0, 28).Select(i => i >= 18), game.tableStacks.Select(s => s.cards.Single().faceUp));
+		Assert.Equal(23, game.drawStack.numCards());
+		Assert.True(game.wasteStack.cards.Single().faceUp);
+
+		for (int i = 0; i < 18; i++)
+		{
+			HostApp.Execute("tap tableStacks[" + i + "]");
+		}
+		Assert.All(game.tableStacks, s => Assert.Equal(1, s.numCards()));
+		HostApp.Execute("tap drawStack");
+		Assert.Equal(22, game.drawStack.numCards());
+		HostApp.Execute("press TriPeaksSolitaireGameController.undoLastAction");
+		Assert.Equal(23, game.drawStack.numCards());
+
+		string output = "";
+		for (int i = 0; i < 100 && !game.gameDone; i++)
+		{
+			CardStack open = pairing(game, game.wasteStack.topCard());
+			string target = open != null ? open.name : pairing(game, game.freeStack.topCard()) != null ? "freeStack"
+				: game.drawStack.numCards() > 0 ? "drawStack" : "wasteStack";
+			output += HostApp.Execute("tap " + target);
+		}
+		output += HostApp.Execute("wait 5");
+		Assert.True(game.game.solvedCards > 10);
+		Assert.Equal(game.game.solvedCards == 28 ? "Game Complete" : "Out of Moves", game.scoreSummaryView.windowTitle.text);
+		Assert.Contains("score=" + Mathf.RoundToInt(game.game.score) + ", cards=" + game.game.solvedCards, output);
+		Assert.DoesNotContain("Exception", output);
+	}
+}
