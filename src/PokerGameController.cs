@@ -574,7 +574,7 @@ public class PokerGameController : TimedGameController, ICardGameDelegate, IInst
 			playStacks[i].addCard(pc, true, false, false);
 			audioModel.PlayRandomPitch(audioModel.dropCard);
 			pc.pickup(inPlayPanel);
-			pc.dropAndFlip(playStacks[i]);
+			pc.dropAndFlip(playStacks[i], 0f, true);
 			pc.setMoveable(true);
 			inputDelay(drawCardDelay);
 			drawStackRemain.text = Formatter.commaSep(drawStack.numCards());
@@ -802,7 +802,7 @@ public class PokerGameController : TimedGameController, ICardGameDelegate, IInst
 		float delay = 0f;
 		float delayStep = 0.1f;
 		PlayingCard pc;
-		while (pc = dragStack.topCard())
+		while (pc = dragStack.topCard(true))
 		{
 			pc.drop(null, true, delay, inPlayPanel.transform);
 			delay += delayStep;

@@ -1,0 +1,46 @@
+using UnityEngine;
+using Xunit;
+
+public class PokerHostTests
+{
+	[Fact]
+	public void AMissedDropGoesBackUndoTakesAPlacementBackAndAStagePlacedByTapsIsScored()
+	{
+		PlayerPrefs.FilePath = null;
+		HostApp.Start(AppModel.GameConfig.Poker, false);
+		UnityEngine.Random.InitState(11);
+		HostApp.Wait(2f);
+		string output = HostApp.Execute("press InstructionsView.hideInstructions");
+		HostApp.Wait(5f);
+		PokerGameController game = PokerGameController.instance;
+		PlayingCard ace = game.playStacks[0].cards[0];
+		Assert.Equal("AD", HostApp.CardName(ace.model));
+
+		output += HostApp.Execute("drag playStacks[0] drawStack");
+		Assert.Same(game.playStacks[0], ace.parentStack);
+		Assert.Empty(game.dragStack.cards);
+		output += HostApp.Execute("drag playStacks[0] tableStacks[1]");
+		Assert.Same(ace, game.tableStacks[1].topCard());
+		output += HostApp.Execute("press PokerGameController.undoLastAction");
+		Assert.Empty(game.tableStacks[1].cards);
+		Assert.Same(ace, game.playStacks[0].topCard());
+
+		// shared QD 4C AC 9S KC; the first card of a hand by its button, the second by a tap on
+		// the hand's card: AD 6S, QS 10D, AH JD, 7D 6C
+		for (int h = 0; h < 4; h++)
+		{
+			output += HostApp.Execute("press PokerGameController.tapStack " + h);
+			output += HostApp.Execute("tap tableStacks[" + h + "]");
+			HostApp.Wait(2f);
+		}
+		HostApp.Wait(12f);
+		// aces with a king kicker 163, queens with an ace kicker 154, aces with a king 163, ace high 75
+		Assert.Equal(555f, game.game.score);
+		Assert.Equal("Straight to the A", game.optimalHandText.text);
+		Assert.Equal(1, game.game.stage);
+		Assert.Equal(13, game.doneStack.numCards());
+		Assert.All(game.sharedStacks, s => Assert.False(s.topCard().faceUp));
+		Assert.Equal(2, game.playStacks[0].numCards() + game.playStacks[1].numCards());
+		Assert.DoesNotContain("Exception", output);
+	}
+}
