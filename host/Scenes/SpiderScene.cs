@@ -5,7 +5,7 @@ public static partial class Scenes {
 	/// <summary>
 	/// spiderSolitaireScene: the controller over the whole screen, its own timer view also the base
 	/// timerView (6 runs to clear); along the top the draw pile, below it the table grid with the eight
-	/// table stacks (same-suit runs down from any card on an empty one).
+	/// table stacks (same-suit runs down from any card on an empty one); the dialogs and summary start hidden.
 	/// </summary>
 	static void Spider() {
 		SpiderSolitaireGameController game = SceneBuilder.Add<SpiderSolitaireGameController>("SpiderSolitaireGameController");
@@ -27,5 +27,8 @@ public static partial class Scenes {
 		game.undoStack = Stack("undoStack", root, CardStack.StackType.Unknown, CardStack.Rule.Random);
 		SceneBuilder.Fill(game);
 		Help(game.helpView);
+		game.endGameDialog.gameObject.SetActive(false);
+		game.pauseGameDialog.gameObject.SetActive(false);
+		game.scoreSummaryView.gameObject.SetActive(false);
 	}
 }
