@@ -28,6 +28,9 @@ public static partial class Scenes {
 		game.dragStack = Stack("dragStack", root, CardStack.StackType.Unknown, CardStack.Rule.Random);
 		game.undoStack = Stack("undoStack", root, CardStack.StackType.Unknown, CardStack.Rule.Random);
 		SceneBuilder.Fill(game);
+		game.endGameDialog.gameObject.SetActive(false);
+		game.pauseGameDialog.gameObject.SetActive(false);
+		game.scoreSummaryView.gameObject.SetActive(false);
 		Help(game.helpView);
 	}
 }
