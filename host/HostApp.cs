@@ -25,26 +25,33 @@ public static class HostApp {
 	public static bool Quit { get; private set; }
 
 	/// <summary>
-	/// dotnet run --project host -- [game] [--rule Key=Value ...] [--noskillz]
+	/// dotnet run --project host -- [game] [--rule Key=Value ...] [--noskillz] [--seed N]
 	/// </summary>
 	public static int Main(string[] args) {
 		AppModel.GameConfig? config = null;
 		bool skillz = true;
+		int? seed = null;
 		var rules = new Hashtable();
 		for (int i = 0; i < args.Length; i++) {
 			if (args[i] == "--noskillz") {
 				skillz = false;
+			} else if (args[i] == "--seed" && i + 1 < args.Length && int.TryParse(args[i + 1], out int n)) {
+				seed = SkillzCrossPlatform.HostRandomSeed = n;
+				i++;
 			} else if (args[i] == "--rule" && i + 1 < args.Length && args[i + 1].Contains('=')) {
 				string[] kv = args[++i].Split('=', 2);
 				rules[kv[0]] = kv[1];
 			} else if (Enum.TryParse(args[i], true, out AppModel.GameConfig c)) {
 				config = c;
 			} else {
-				Console.Error.WriteLine("usage: Host [game] [--rule Key=Value ...] [--noskillz]; games: " + string.Join(", ", Enum.GetNames(typeof(AppModel.GameConfig))));
+				Console.Error.WriteLine("usage: Host [game] [--rule Key=Value ...] [--noskillz] [--seed N]; games: " + string.Join(", ", Enum.GetNames(typeof(AppModel.GameConfig))));
 				return 2;
 			}
 		}
 		Start(config, skillz, rules);
+		if (seed.HasValue) {
+			UnityEngine.Random.InitState(seed.Value);
+		}
 		string line;
 		while (!Quit && (line = Console.In.ReadLine()) != null) {
 			if (line.Trim().Length == 0) {
@@ -221,13 +228,14 @@ public static class HostApp {
 	}
 
 	// What a button wired in the inspector calls: a public method of the first active component of
-	// that type (or a type derived from it), with literal arguments.
+	// that type (or a type derived from it; else an inactive one, as a button may show a hidden
+	// panel), with literal arguments.
 	static void press(string target, string[] args) {
 		int dot = target.LastIndexOf('.');
 		string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-		MonoBehaviour mb = EngineHost.FindAll<MonoBehaviour>().FirstOrDefault(m => isA(m.GetType(), typeName));
+		MonoBehaviour mb = EngineHost.FindAll<MonoBehaviour>(true).OrderBy(m => m.gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault(m => isA(m.GetType(), typeName));
 		if (mb == null) {
-			throw new ArgumentException("no active " + typeName);
+			throw new ArgumentException("no " + typeName);
 		}
 		MethodInfo method = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == methodName
 			&& m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue));

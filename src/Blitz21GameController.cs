@@ -1426,7 +1426,8 @@ public class Blitz21GameController : TimedGameController, ICardGameDelegate, IIn
 			return;
 		}
 
-		game.remaining = tableStacks.Sum(stack => stack.numCards()) + drawStack.numCards() + wasteStack.numCards();
+		// Discards left on the waste are counted in game.discards, so only its playable card is added.
+		game.remaining = tableStacks.Sum(stack => stack.numCards()) + drawStack.numCards() + wasteStack.cards.Count(card => card.moveable);
 
 		// Strikes are checked first, so reaching strikeMax ends with reason 1 (NoMoves) even if
 		// the board is also complete.

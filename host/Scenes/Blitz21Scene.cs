@@ -4,11 +4,12 @@ using UnityEngine.UI;
 public static partial class Scenes {
 	/// <summary>
 	/// blitz21GameScene: the controller over the whole screen, the card area filling it; the four
-	/// Blackjack table stacks side by side in the upper part, each with its stack view (the total and
-	/// the hint) below it; the draw pile in its grid at the lower left, the waste beside it, the
-	/// dealer stack in the middle and the done pile aside. Its own timer view is also the base
-	/// timerView, with three strikes, the stack-clear pop-ups (sprites 0-3: wild, full, exact,
-	/// sevens) and the streak pop-ups (streak steps, 5 no-bust, 6 perfect).
+	/// Blackjack table stacks side by side in the upper part, each with its stack view below it (the
+	/// total, or the low/high pair under its split parent, and the hint); the draw pile in its grid
+	/// at the lower left, the waste beside it, the dealer stack in the middle and the done pile
+	/// aside. Its own timer view is also the base timerView, with three strikes, the stack-clear
+	/// pop-ups (sprites 0-3: wild, full, exact, sevens) and the streak pop-ups (streak steps,
+	/// 5 no-bust, 6 perfect). The dialogs and the summary start hidden.
 	/// </summary>
 	static void Blitz21() {
 		Blitz21GameController game = SceneBuilder.Add<Blitz21GameController>("Blitz21GameController");
@@ -23,6 +24,9 @@ public static partial class Scenes {
 			Place(game.tableStacks[i], new Vector2(i / 4f, 0.35f), new Vector2((i + 1) / 4f, 0.95f));
 			game.tableStackViews[i] = SceneBuilder.Add<Blitz21StackView>("tableStackViews[" + i + "]", root);
 			game.tableStackViews[i].stack = game.tableStacks[i];
+			game.tableStackViews[i].scoreSplitParent = SceneBuilder.Child("scoreSplitParent", game.tableStackViews[i].transform);
+			game.tableStackViews[i].scoreSplitLow = SceneBuilder.Make<Text>("scoreSplitLow", game.tableStackViews[i].scoreSplitParent.transform);
+			game.tableStackViews[i].scoreSplitHi = SceneBuilder.Make<Text>("scoreSplitHi", game.tableStackViews[i].scoreSplitParent.transform);
 			SceneBuilder.Fill(game.tableStackViews[i]);
 			Place(game.tableStackViews[i], new Vector2(i / 4f, 0.3f), new Vector2((i + 1) / 4f, 0.35f));
 		}
@@ -56,5 +60,8 @@ public static partial class Scenes {
 
 		SceneBuilder.Fill(game);
 		Help(game.helpView);
+		game.endGameDialog.gameObject.SetActive(false);
+		game.pauseGameDialog.gameObject.SetActive(false);
+		game.scoreSummaryView.gameObject.SetActive(false);
 	}
 }

@@ -7,8 +7,9 @@ using UnityEngine;
 public static class SkillzCrossPlatform {
 	// Host's hook: the rules the host was started with (none by default).
 	public static Hashtable HostMatchRules = new Hashtable();
-	// Host's hook: the seed of the match random; every match starts its sequence from it.
-	public static int HostRandomSeed = 0;
+	// Host's hook: the seed of the match random (the clock unless the host gives one); each match
+	// takes the next seed, so each deals its own cards.
+	public static int HostRandomSeed = System.Environment.TickCount;
 
 	static SkillzMatchDelegate matchDelegate;
 	static bool matchInProgress;
@@ -17,7 +18,7 @@ public static class SkillzCrossPlatform {
 	public static void LaunchSkillz(SkillzMatchDelegate skillzDelegate) {
 		matchDelegate = skillzDelegate;
 		matchInProgress = true;
-		Random.rng = new System.Random(HostRandomSeed);
+		Random.rng = new System.Random(HostRandomSeed++);
 		Console.WriteLine("Skillz: match begins");
 		skillzDelegate.OnMatchWillBegin(new Match());
 	}
