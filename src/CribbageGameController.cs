@@ -282,6 +282,10 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 
 	private bool allowPauseOnly;
 
+	// The session's score, base and hand totals when counting began; undo puts them back so the
+	// sets found before it do not score twice.
+	private Vector3 countStart;
+
 	[FoldoutGroup("Settings", 0)]
 	public Color transitionColor = Colors.green();
 
@@ -731,6 +735,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		resetStackCards(dragStack);
 		resetStackCards(drawStack);
 		resetStackCards(doneStack);
+		resetStackCards(flopStack);
 		// Reorders the returned views to match the freshly shuffled deck, so the next deal follows
 		// the shuffle order.
 		dealStack.sortToDeck(deck);
@@ -960,6 +965,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			yield return new WaitForSeconds(cardReturnDelay);
 		}
 		solver.prepareHandCounting(handStack, flopStack.topCard(false, false), false);
+		countStart = new Vector3(game.score, game.scoreBase, game.scoreHands);
 		handSummaryView.gameObject.Activate();
 		handSummaryView.reset();
 		handSummaryView.setModeScoringHand();
@@ -1041,6 +1047,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			yield return new WaitForSeconds(cardReturnDelay);
 		}
 		solver.prepareHandCounting(handStack, flopStack.topCard(false, false), true);
+		countStart = new Vector3(game.score, game.scoreBase, game.scoreHands);
 		handSummaryView.reset();
 		handSummaryView.setModeScoringCrib();
 		inputStart();
@@ -2153,6 +2160,9 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		case State.CountingCrib:
 		case State.MugginsCrib:
 		{
+			game.undoScore(countStart.x);
+			game.scoreBase = countStart.y;
+			game.scoreHands = countStart.z;
 			int count = handStack.cards.Count;
 			for (int i = count - 1; i >= 0; i--)
 			{
@@ -2164,12 +2174,20 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		}
 		case State.CountingHand:
 		case State.MugginsHand:
+			game.undoScore(countStart.x);
+			game.scoreBase = countStart.y;
+			game.scoreHands = countStart.z;
 			StartCoroutine(beginCountingHand());
 			clearSelection = true;
 			break;
 		// Undo during discard gives up the round: the next round is dealt, or the game ends if the
-		// draw pile is empty or the final round (stageMax) is reached.
+		// draw pile is empty or the final round (stageMax) is reached. Cards already picked go back
+		// to the hand first, so they are discarded with it rather than left in the play row.
 		case State.DiscardingCrib:
+			for (int i = playStackPlayer.numCards() - 1; i >= 0; i--)
+			{
+				moveCard(playStackPlayer.cards[i], handStack, true, false);
+			}
 			if (drawStack.numCards() > 0 && game.stage < game.stageMax)
 			{
 				StartCoroutine(finishRound());

@@ -52,6 +52,10 @@ public static partial class Scenes {
 		game.nextBtnIcon = SceneBuilder.Make<Image>("nextBtnIcon", root);
 		SceneBuilder.Fill(game);
 		Help(game.helpView);
+		// the controller opens these itself (SetActive(true) before show)
+		game.scoreSummaryView.gameObject.SetActive(false);
+		game.endGameDialog.gameObject.SetActive(false);
+		game.pauseGameDialog.gameObject.SetActive(false);
 
 		game.roundMarkers = SceneBuilder.Objects("roundMarkers", new CribbageGameSession().stageMax, game.roundParent.transform);
 		CribbagePhaseTracker phases = game.phaseTracker;
