@@ -1038,8 +1038,8 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 				dragStack.mTransform.position = new Vector3(card.mTransform.position.x, card.mTransform.position.y, 0f);
 			}
 
-			// pop the top cards off and place them into drag stack...
-			card.parentStack.split(card, dragStack);
+			// copy the top cards into drag stack (they stay in their stack until dropped)...
+			card.parentStack.split(card, dragStack, false);
 			card.childStack = dragStack;
 
 			foreach (PlayingCard pc in dragStack.cards)

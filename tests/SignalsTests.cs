@@ -1,28 +1,49 @@
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class SignalsTests
 {
 	[Fact]
-	public void SignalButtonReachesDialogBoundBeforeRegistration()
+	public void PauseSignalButtonInTheFreecellSceneShowsThePauseDialogAndResumeHidesIt()
 	{
-		EngineHost.Reset();
-		typeof(GlobalContext).GetProperty("SignalManager").SetValue(null, null);
-		new GameObject("GlobalContext").AddComponent<GlobalContext>();
-		CommonPauseGameDialog dialog = new GameObject("PauseDialog").AddComponent<CommonPauseGameDialog>();
-		dialog.CanvasGroup = dialog.gameObject.AddComponent<CanvasGroup>();
-		dialog.DialogTransform = dialog.transform;
-		SignalButton button = new GameObject("PauseButton").AddComponent<SignalButton>();
-		button.InvokeOnClick = nameof(PauseGameSignal);
-		EngineHost.Step(0.02f);
+		PlayerPrefs.FilePath = null;
+		HostApp.Start(AppModel.GameConfig.Freecell, false);
+		HostApp.Execute("press HomeScreenController.PlayCurrent");
+		CommonPauseGameDialog dialog = Object.FindObjectOfType<CommonPauseGameDialog>();
 
-		GlobalContext.RegisterSignals(new SignalContextCommon());
-		button.GetComponent<Button>().onClick.Invoke();
+		HostApp.Execute("tap pauseButton");
 		Assert.True(dialog.IsVisible);
 		Assert.Equal(1f, dialog.CanvasGroup.alpha);
-
-		GlobalContext.Invoke<ResumeGameSignal>();
+		HostApp.Execute("tap pauseResumeButton");
 		Assert.False(dialog.IsVisible);
+		Assert.Equal(0f, dialog.CanvasGroup.alpha);
+	}
+
+	[Fact]
+	public void OtherBuildsRegisterNoSignals()
+	{
+		PlayerPrefs.FilePath = null;
+		HostApp.Start(AppModel.GameConfig.Klondike, false);
+		Assert.False(GlobalContext.IsSignalsRegistered);
+	}
+
+	[Fact]
+	public void CountdownShowsTheLastFiveSecondsOfTheMatchClock()
+	{
+		PlayerPrefs.FilePath = null;
+		HostApp.Start(AppModel.GameConfig.Freecell, true, new Hashtable { { "RoundTime", "8" } });
+		HostApp.Execute("press HomeScreenController.PlayMultiplayer");
+		HostApp.Execute("press InstructionsView.hideInstructions");
+		CountDownView countDown = Object.FindObjectOfType<CountDownView>();
+		var shown = new List<string>();
+		for (int i = 0; i < 400; i++) {
+			HostApp.Wait(HostApp.FrameTime);
+			if (countDown.Label.text != "" && !shown.Contains(countDown.Label.text)) {
+				shown.Add(countDown.Label.text);
+			}
+		}
+		Assert.Equal(new[] { "5", "4", "3", "2", "1" }, shown);
 	}
 }

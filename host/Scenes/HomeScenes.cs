@@ -32,6 +32,7 @@ public static partial class Scenes {
 			poker.pokerCards = SceneBuilder.Objects("pokerCards", 2, poker.transform);
 			poker.bulletImages = Enumerable.Range(0, 4).Select(i => SceneBuilder.Sprite("bulletImages[" + i + "]")).ToArray();
 			poker.bulletColors = new[] { Color.white, Color.white, Color.white, Color.white };
+			poker.crossPromoPanel = promos(poker.transform);
 			SceneBuilder.Fill(poker);
 		} else if (scene == "homeSceneCribbage") {
 			CribbageHomeCardAnimator cards = SceneBuilder.Add<CribbageHomeCardAnimator>("CribbageHomeCardAnimator", root);
@@ -51,6 +52,25 @@ public static partial class Scenes {
 			pegs.pathB = transforms("pathB", 16, pegs.transform);
 			SceneBuilder.Fill(pegs);
 		}
+	}
+
+	/// <summary>
+	/// The cross-promo panel: a unit for each card-game app in slots a tenth of the width apart
+	/// (the slot loadApp reports), titled with the app's name; the build's own unit is pinned.
+	/// </summary>
+	static PromoSelector promos(Transform parent) {
+		PromoSelector panel = SceneBuilder.Add<PromoSelector>("crossPromoPanel", parent);
+		AppModel.GameConfig[] apps = { AppModel.GameConfig.Poker, AppModel.GameConfig.Klondike, AppModel.GameConfig.Spider,
+			AppModel.GameConfig.Freecell, AppModel.GameConfig.Blitz21, AppModel.GameConfig.Cribbage };
+		for (int i = 0; i < apps.Length; i++) {
+			PromoUnit unit = SceneBuilder.Make<PromoUnit>("promo" + apps[i], panel.transform);
+			unit.gameID = apps[i];
+			unit.title.text = AppModel.AppTitle(apps[i]);
+			Place(unit, new Vector2(i * 0.1f, 0f), new Vector2(i * 0.1f + 0.1f, 1f));
+		}
+		panel.pinnedItem = panel.transform.GetChild(0).gameObject;
+		SceneBuilder.Fill(panel);
+		return panel;
 	}
 
 	static Transform[] transforms(string name, int count, Transform parent) {
