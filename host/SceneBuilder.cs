@@ -46,15 +46,12 @@ public static class SceneBuilder {
 		{ "GameTimerView.infoPrefab", typeof(Text) },
 		{ "GameTimerView.scoreAddPrefab", typeof(Text) },
 		{ "GameTimerView.bonusAddPrefab", typeof(Text) },
+		{ "GolfTimerView.streakPrefab", typeof(GolfStreakBonusView) },
 	};
 
 	/// <summary>A new object under parent (a root without one) with a T, its fields filled.</summary>
 	public static T Make<T>(string name, Transform parent = null) where T : Component {
-		return (T)Make(typeof(T), name, parent);
-	}
-
-	public static Component Make(Type type, string name, Transform parent = null) {
-		Component c = Add(type, name, parent);
+		T c = Add<T>(name, parent);
 		Fill(c);
 		return c;
 	}
@@ -111,6 +108,15 @@ public static class SceneBuilder {
 		Sprite s = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 		s.name = name;
 		return s;
+	}
+
+	/// <summary>count placeholders named name[0], name[1]…</summary>
+	public static Sprite[] Sprites(string name, int count) {
+		var sprites = new Sprite[count];
+		for (int i = 0; i < count; i++) {
+			sprites[i] = Sprite(name + "[" + i + "]");
+		}
+		return sprites;
 	}
 
 	/// <summary>Stretches a RectTransform over its parent (or the screen).</summary>
@@ -186,8 +192,6 @@ public static class SceneBuilder {
 			made = c;
 		} else if (type == typeof(Sprite)) {
 			made = Sprite(name);
-		} else if (typeof(Texture).IsAssignableFrom(type)) {
-			made = new Texture2D(1, 1);
 		} else {
 			made = (Object)Activator.CreateInstance(type, true);
 		}

@@ -1,5 +1,5 @@
 /// <summary>
-/// Four ints, a to d (four card indices); the indexer reads and writes them in that order.
+/// Four ints, a to d (four card indices); the indexer sets them in that order.
 /// </summary>
 public struct Vector4Int {
 	public int a;
@@ -17,15 +17,6 @@ public struct Vector4Int {
 	}
 
 	public int this[int i] {
-		get {
-			switch (i) {
-			case 0: return a;
-			case 1: return b;
-			case 2: return c;
-			case 3: return d;
-			default: throw new System.IndexOutOfRangeException();
-			}
-		}
 		set {
 			switch (i) {
 			case 0: a = value; break;

@@ -6,7 +6,6 @@ public class AnalyticsTests
 	[Fact]
 	public void GameStartIsTrackedWithItsModeToAmplitudeAndUnityAnalytics()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Freecell, false);
 		string output = HostApp.Execute("press HomeScreenController.PlayCurrent");
 		Assert.Contains("Amplitude: game Start {mode=freecell}", output);

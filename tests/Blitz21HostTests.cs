@@ -7,7 +7,6 @@ public class Blitz21HostTests
 	[Fact]
 	public void ARoundDealsPlacesDiscardsClearsUndoesAndStrikesOut()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Blitz21, false, null);
 		UnityEngine.Random.InitState(1);
 		string output = HostApp.Execute("press HomeScreenController.PlayCurrent");

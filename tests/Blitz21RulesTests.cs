@@ -1,37 +1,17 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Cards;
 
 public class Blitz21RulesTests
 {
-	static PlayingCard card(Card.Value val, Card.Suit suit = Card.Suit.Hearts, bool moveable = true)
+	static CardStack hand(string cards)
 	{
-		GameObject go = new GameObject(val.ToString());
-		go.SetActive(false);
-		PlayingCard pc = go.AddComponent<PlayingCard>();
-		pc.model = new Card { suit = suit, val = val };
-		pc.moveable = moveable;
-		return pc;
-	}
-
-	static CardStack stack(params Card.Value[] vals)
-	{
-		GameObject go = new GameObject("stack");
-		go.SetActive(false);
-		CardStack s = go.AddComponent<CardStack>();
-		s.rule = CardStack.Rule.Blackjack;
-		s.cards = new List<PlayingCard>();
-		foreach (Card.Value v in vals)
-		{
-			s.cards.Add(card(v));
-		}
-		return s;
+		return stack(cards, CardStack.Rule.Blackjack);
 	}
 
 	static Blitz21GameSession session()
 	{
-		EngineHost.Reset();
-		EngineHost.RegisterAsset(ScriptableObject.CreateInstance<TetherBuildConfig>(), "TetherBuildConfig");
+		config();
 		Blitz21GameSession game = new Blitz21GameSession();
 		game.setDefaultParams();
 		return game;
@@ -41,17 +21,17 @@ public class Blitz21RulesTests
 	public void OneAceCountsElevenWhileItFitsAndAddsGoByTheLowestSum()
 	{
 		bool promoted;
-		Assert.Equal(12, stack(Card.Value.Ace, Card.Value.Ace).blackjackSum(out promoted));
+		Assert.Equal(12, hand("AH AH").blackjackSum(out promoted));
 		Assert.True(promoted);
-		Assert.Equal(21, stack(Card.Value.Ace, Card.Value.King).blackjackSum());
-		Assert.Equal(15, stack(Card.Value.Ace, Card.Value.Nine, Card.Value.Five).blackjackSum(out promoted));
+		Assert.Equal(21, hand("AH KH").blackjackSum());
+		Assert.Equal(15, hand("AH 9H 5H").blackjackSum(out promoted));
 		Assert.False(promoted);
 
-		CardStack fifteen = stack(Card.Value.Queen, Card.Value.Five);
-		Assert.True(fifteen.canAdd(card(Card.Value.Six)));
-		Assert.False(fifteen.canAdd(card(Card.Value.Seven)));
+		CardStack fifteen = hand("QH 5H");
+		Assert.True(fifteen.canAdd(card("6H")));
+		Assert.False(fifteen.canAdd(card("7H")));
 		// A + K shows 21, but its lowest sum 11 still takes a ten
-		Assert.True(stack(Card.Value.Ace, Card.Value.King).canAdd(card(Card.Value.Ten)));
+		Assert.True(hand("AH KH").canAdd(card("TH")));
 	}
 
 	[Fact]
@@ -60,10 +40,10 @@ public class Blitz21RulesTests
 		GameObject go = new GameObject("controller");
 		go.SetActive(false);
 		Blitz21GameController controller = go.AddComponent<Blitz21GameController>();
-		Assert.True(controller.isWild(new Card { suit = Card.Suit.Spades, val = Card.Value.Jack }));
-		Assert.True(controller.isWild(new Card { suit = Card.Suit.Clubs, val = Card.Value.Jack }));
-		Assert.False(controller.isWild(new Card { suit = Card.Suit.Hearts, val = Card.Value.Jack }));
-		Assert.False(controller.isWild(new Card { suit = Card.Suit.Spades, val = Card.Value.Queen }));
+		Assert.True(controller.isWild(model("JS")));
+		Assert.True(controller.isWild(model("JC")));
+		Assert.False(controller.isWild(model("JH")));
+		Assert.False(controller.isWild(model("QS")));
 	}
 
 	[Fact]
@@ -131,7 +111,7 @@ public class Blitz21RulesTests
 	public void RoundEndsWhenDrawAndWasteAreEmptyOrOnlyADiscardIsLeft()
 	{
 		EngineHost.Reset();
-		CardStack draw = stack(Card.Value.Two), waste = stack();
+		CardStack draw = hand("2H"), waste = stack();
 		Blitz21SolitaireSolver solver = new Blitz21SolitaireSolver();
 		solver.setupStacks(new CardStack[0], draw, waste);
 		Assert.False(solver.checkGameComplete());
@@ -139,7 +119,7 @@ public class Blitz21RulesTests
 
 		draw.cards.Clear();
 		Assert.True(solver.checkGameComplete());
-		waste.cards.Add(card(Card.Value.Nine));
+		waste.cards.Add(card("9H"));
 		Assert.False(solver.checkGameComplete());
 		Assert.False(solver.checkGameOutOfMoves());
 		waste.cards[0].moveable = false;

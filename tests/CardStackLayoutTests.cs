@@ -1,18 +1,8 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 public class CardStackLayoutTests
 {
-	static PlayingCard card(bool faceUp)
-	{
-		GameObject go = new GameObject("card");
-		go.SetActive(false);
-		PlayingCard pc = go.AddComponent<PlayingCard>();
-		pc.faceUp = faceUp;
-		return pc;
-	}
-
 	static void at(CardStack stack, int index, float x, float y, float angle = 0f)
 	{
 		Vector3 pos, rot;
@@ -26,13 +16,10 @@ public class CardStackLayoutTests
 	public void EachStyleLaysOutItsCards()
 	{
 		EngineHost.Reset();
-		GameObject go = new GameObject("stack");
-		go.SetActive(false);
-		go.transform.position = new Vector3(200f, 300f, 0f);
-		CardStack stack = go.AddComponent<CardStack>();
+		CardStack stack = Cards.stack("-AS 2S 3S");
+		stack.transform.position = new Vector3(200f, 300f, 0f);
 		stack.hasGaps = true;
-		stack.cards = new List<PlayingCard> { card(false), card(true), card(true) };
-		go.SetActive(true);
+		stack.gameObject.SetActive(true);
 		// offsets: face-up 30 / face-down 10 across, face-up 60 / face-down 15 down
 		stack.updateCardSize(new Vector2(100f, 150f));
 

@@ -7,7 +7,6 @@ public class CribbageHostTests
 	[Fact]
 	public void ARoundDiscardsPegsToAGoCountsTheHandAndStrikesForMissedSets()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Cribbage, false, null);
 		string output = HostApp.Execute("press HomeScreenController.PlayCurrent");
 		HostApp.Wait(8f);

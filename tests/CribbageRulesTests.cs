@@ -2,28 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Cards;
 using static CribbageGameSession;
 
 public class CribbageRulesTests
 {
-	static PlayingCard card(Card.Value val, Card.Suit suit)
-	{
-		GameObject go = new GameObject(val + " " + suit);
-		go.SetActive(false);
-		PlayingCard pc = go.AddComponent<PlayingCard>();
-		pc.model = new Card(val, suit);
-		return pc;
-	}
-
-	static CardStack hand(params PlayingCard[] cards)
-	{
-		GameObject go = new GameObject("hand");
-		go.SetActive(false);
-		CardStack stack = go.AddComponent<CardStack>();
-		stack.cards = new List<PlayingCard>(cards);
-		return stack;
-	}
-
 	// Selects exactly the given cards (hand and flop) and returns what the selection scored.
 	static List<CribScoreType> select(CribbageSolver solver, CardStack stack, PlayingCard flop, params PlayingCard[] picks)
 	{
@@ -52,10 +35,10 @@ public class CribbageRulesTests
 		EngineHost.Reset();
 		CribbageGameSession game = new CribbageGameSession();
 		CribbageSolver solver = solverFor(game);
-		PlayingCard h5 = card(Card.Value.Five, Card.Suit.Hearts), c5 = card(Card.Value.Five, Card.Suit.Clubs);
-		PlayingCard d4 = card(Card.Value.Four, Card.Suit.Diamonds), s6 = card(Card.Value.Six, Card.Suit.Spades);
-		PlayingCard flop = card(Card.Value.King, Card.Suit.Spades);
-		CardStack stack = hand(h5, d4, s6, c5);
+		PlayingCard h5 = card("5H"), c5 = card("5C");
+		PlayingCard d4 = card("4D"), s6 = card("6S");
+		PlayingCard flop = card("KS");
+		CardStack stack = Cards.stack(h5, d4, s6, c5);
 		solver.prepareHandCounting(stack, flop, false);
 
 		Assert.Equal(new[] { CribScoreType.Crib15 }, select(solver, stack, flop, h5, flop));
@@ -84,10 +67,10 @@ public class CribbageRulesTests
 	{
 		EngineHost.Reset();
 		CribbageSolver solver = solverFor(new CribbageGameSession());
-		PlayingCard h2 = card(Card.Value.Two, Card.Suit.Hearts), h4 = card(Card.Value.Four, Card.Suit.Hearts);
-		PlayingCard h8 = card(Card.Value.Eight, Card.Suit.Hearts), hQ = card(Card.Value.Queen, Card.Suit.Hearts);
-		PlayingCard sK = card(Card.Value.King, Card.Suit.Spades), hK = card(Card.Value.King, Card.Suit.Hearts);
-		CardStack stack = hand(h2, h4, h8, hQ);
+		PlayingCard h2 = card("2H"), h4 = card("4H");
+		PlayingCard h8 = card("8H"), hQ = card("QH");
+		PlayingCard sK = card("KS"), hK = card("KH");
+		CardStack stack = Cards.stack(h2, h4, h8, hQ);
 
 		solver.prepareHandCounting(stack, sK, false);
 		Assert.Empty(select(solver, stack, sK, h2, h4, h8, sK));
@@ -110,10 +93,10 @@ public class CribbageRulesTests
 	{
 		EngineHost.Reset();
 		CribbageSolver solver = solverFor(new CribbageGameSession());
-		PlayingCard sJ = card(Card.Value.Jack, Card.Suit.Spades), hA = card(Card.Value.Ace, Card.Suit.Hearts);
-		PlayingCard d2 = card(Card.Value.Two, Card.Suit.Diamonds), c9 = card(Card.Value.Nine, Card.Suit.Clubs);
-		PlayingCard s8 = card(Card.Value.Eight, Card.Suit.Spades), dJ = card(Card.Value.Jack, Card.Suit.Diamonds);
-		CardStack stack = hand(sJ, hA, d2, c9);
+		PlayingCard sJ = card("JS"), hA = card("AH");
+		PlayingCard d2 = card("2D"), c9 = card("9C");
+		PlayingCard s8 = card("8S"), dJ = card("JD");
+		CardStack stack = Cards.stack(sJ, hA, d2, c9);
 
 		solver.prepareHandCounting(stack, s8, true);
 		Assert.Contains(CribScoreType.CribNobs, missed(solver));
@@ -133,23 +116,23 @@ public class CribbageRulesTests
 		EngineHost.Reset();
 		CribbageGameSession game = new CribbageGameSession();
 		CribbageSolver solver = solverFor(game);
-		List<PlayResult> play(Card.Value val)
+		List<PlayResult> play(string val)
 		{
-			solver.playCard(card(val, Card.Suit.Clubs));
+			solver.playCard(card(val));
 			return solver.playResults.ToList();
 		}
 
-		Assert.Empty(play(Card.Value.Four));
-		Assert.Empty(play(Card.Value.Six));
-		Assert.Equal(new[] { new PlayResult(PlayScoreType.Play15), new PlayResult(PlayScoreType.PlayRun, 3) }, play(Card.Value.Five));
-		Assert.Equal(new[] { new PlayResult(PlayScoreType.PlayRun, 4) }, play(Card.Value.Three));
-		Assert.Equal(new[] { new PlayResult(PlayScoreType.PlayPair, 2) }, play(Card.Value.Three));
-		Assert.Equal(new[] { new PlayResult(PlayScoreType.PlayPair, 3) }, play(Card.Value.Three));
+		Assert.Empty(play("4C"));
+		Assert.Empty(play("6C"));
+		Assert.Equal(new[] { new PlayResult(PlayScoreType.Play15), new PlayResult(PlayScoreType.PlayRun, 3) }, play("5C"));
+		Assert.Equal(new[] { new PlayResult(PlayScoreType.PlayRun, 4) }, play("3C"));
+		Assert.Equal(new[] { new PlayResult(PlayScoreType.PlayPair, 2) }, play("3C"));
+		Assert.Equal(new[] { new PlayResult(PlayScoreType.PlayPair, 3) }, play("3C"));
 		Assert.Equal(24, game.playedCardValue);
-		Assert.True(solver.canPlay(card(Card.Value.Seven, Card.Suit.Hearts)));
-		Assert.False(solver.canPlay(card(Card.Value.Eight, Card.Suit.Hearts)));
-		Assert.Equal(new[] { new PlayResult(PlayScoreType.Play31) }, play(Card.Value.Seven));
-		Assert.False(solver.canPlay(card(Card.Value.Ace, Card.Suit.Hearts)));
+		Assert.True(solver.canPlay(card("7H")));
+		Assert.False(solver.canPlay(card("8H")));
+		Assert.Equal(new[] { new PlayResult(PlayScoreType.Play31) }, play("7C"));
+		Assert.False(solver.canPlay(card("AH")));
 	}
 
 	[Fact]

@@ -7,7 +7,6 @@ public class FreecellHostTests
 {
 	static FreecellSolitaireGameController play(Hashtable rules)
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Freecell, true, rules);
 		HostApp.Execute("press HomeScreenController.PlayMultiplayer");
 		HostApp.Execute("press InstructionsView.hideInstructions");

@@ -13,7 +13,6 @@ public class GolfHostTests
 	[Fact]
 	public void ARoundDealsDrawsParksUndoesPlaysAndEndsInTheSummary()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.GolfSolitaire, true, new Hashtable { { "DrawCards", "2" } });
 		UnityEngine.Random.InitState(7);
 		HostApp.Execute("press HomeScreenController.PlayMultiplayer");

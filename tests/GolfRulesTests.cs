@@ -1,34 +1,12 @@
 using UnityEngine;
 using Xunit;
+using static Cards;
 
 public class GolfRulesTests
 {
-	static PlayingCard card(Card.Value v)
-	{
-		GameObject go = new GameObject("card");
-		go.SetActive(false);
-		PlayingCard pc = go.AddComponent<PlayingCard>();
-		pc.model = new Card(v, Card.Suit.Hearts);
-		return pc;
-	}
-
-	static CardStack stack(params Card.Value[] vals)
-	{
-		GameObject go = new GameObject("stack");
-		go.SetActive(false);
-		CardStack cs = go.AddComponent<CardStack>();
-		cs.cards = new System.Collections.Generic.List<PlayingCard>();
-		foreach (Card.Value v in vals)
-		{
-			cs.cards.Add(card(v));
-		}
-		return cs;
-	}
-
 	static GolfSolitaireGameSession session()
 	{
-		EngineHost.Reset();
-		EngineHost.RegisterAsset(ScriptableObject.CreateInstance<TetherBuildConfig>(), "TetherBuildConfig");
+		config();
 		GolfSolitaireGameSession game = new GolfSolitaireGameSession();
 		game.setDefaultParams();
 		return game;
@@ -41,23 +19,23 @@ public class GolfRulesTests
 		GameObject go = new GameObject("golf");
 		go.SetActive(false);
 		GolfSolitaireGameController golf = GolfSolitaireGameController.instance = go.AddComponent<GolfSolitaireGameController>();
-		Assert.True(golf.canPairCards(card(Card.Value.Seven), card(Card.Value.Six)));
-		Assert.True(golf.canPairCards(card(Card.Value.Seven), card(Card.Value.Eight)));
-		Assert.True(golf.canPairCards(card(Card.Value.King), card(Card.Value.Ace)));
-		Assert.True(golf.canPairCards(card(Card.Value.Ace), card(Card.Value.King)));
-		Assert.False(golf.canPairCards(card(Card.Value.Seven), card(Card.Value.Nine)));
-		Assert.False(golf.canPairCards(card(Card.Value.Queen), card(Card.Value.Ace)));
-		Assert.False(golf.canPairCards(card(Card.Value.Seven), card(Card.Value.Seven)));
+		Assert.True(golf.canPairCards(card("7H"), card("6H")));
+		Assert.True(golf.canPairCards(card("7H"), card("8H")));
+		Assert.True(golf.canPairCards(card("KH"), card("AH")));
+		Assert.True(golf.canPairCards(card("AH"), card("KH")));
+		Assert.False(golf.canPairCards(card("7H"), card("9H")));
+		Assert.False(golf.canPairCards(card("QH"), card("AH")));
+		Assert.False(golf.canPairCards(card("7H"), card("7H")));
 
-		CardStack table = stack(Card.Value.Five, Card.Value.King), empty = stack();
-		CardStack draw = stack(Card.Value.Two), waste = stack(Card.Value.Ace, Card.Value.Nine), free = stack();
+		CardStack table = stack("5H KH"), empty = stack();
+		CardStack draw = stack("2H"), waste = stack("AH 9H"), free = stack();
 		GolfSolitaireSolitaireSolver solver = new GolfSolitaireSolitaireSolver();
 		solver.setupStacks(new CardStack[] { empty, table }, draw, waste, free);
 		Assert.False(solver.checkGameOutOfMoves());
 		draw.cards.Clear();
 		// the Ace under the waste top can still be reached by parking the Nine in the free cell
 		Assert.False(solver.checkGameOutOfMoves());
-		free.cards.Add(card(Card.Value.Four));
+		free.cards.Add(card("4H"));
 		Assert.True(solver.checkGameOutOfMoves());
 		free.cards[0].model.val = Card.Value.Queen;
 		Assert.False(solver.checkGameOutOfMoves());

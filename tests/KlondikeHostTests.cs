@@ -7,7 +7,6 @@ public class KlondikeHostTests
 	[Fact]
 	public void RoundDrawsPlaysToTheFoundationsUndoesAndEndsWithTheTimeBonusInTheSummary()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Klondike, false);
 		HostApp.Execute("press HomeScreenController.PlayCurrent");
 		HostApp.Wait(1f);
@@ -19,6 +18,9 @@ public class KlondikeHostTests
 		game.prepareDeck();
 		HostApp.Execute("press InstructionsView.hideInstructions");
 		HostApp.Wait(3f);
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, game.tableStacks.Select(s => s.numCards()));
+		Assert.All(game.tableStacks, s => Assert.True(s.cards.Last().faceUp));
+		Assert.Equal(24, game.drawStack.numCards());
 
 		HostApp.Execute("tap drawStack");
 		Assert.Equal(21, game.drawStack.numCards());

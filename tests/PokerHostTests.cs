@@ -6,13 +6,14 @@ public class PokerHostTests
 	[Fact]
 	public void AMissedDropGoesBackUndoTakesAPlacementBackAndAStagePlacedByTapsIsScored()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Poker, false);
 		UnityEngine.Random.InitState(11);
 		HostApp.Wait(2f);
 		string output = HostApp.Execute("press InstructionsView.hideInstructions");
 		HostApp.Wait(5f);
+		// the first launch goes straight into a game, and only the first
 		PokerGameController game = PokerGameController.instance;
+		Assert.Equal(1, PlayerPrefs.GetInt("isReturningPlayer_Poker"));
 		PlayingCard ace = game.playStacks[0].cards[0];
 		Assert.Equal("AD", HostApp.CardName(ace.model));
 

@@ -1,28 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 using Xunit;
+using static Cards;
 
 public class PokerRulesTests
 {
-	// cards as "AH TD 7C" (T for ten)
-	static CardStack stack(string cards)
-	{
-		GameObject go = new GameObject("stack");
-		go.SetActive(false);
-		CardStack s = go.AddComponent<CardStack>();
-		s.cards = new List<PlayingCard>();
-		foreach (string c in cards.Split(' '))
-		{
-			GameObject cgo = new GameObject(c);
-			cgo.SetActive(false);
-			PlayingCard pc = cgo.AddComponent<PlayingCard>();
-			pc.model = new Card(Card.StringToVal(c[0]), Card.StringToSuit(c[1]));
-			s.cards.Add(pc);
-		}
-		return s;
-	}
-
 	static string values(List<Card> cards)
 	{
 		return string.Join(" ", cards.Select(c => c.ToString()));

@@ -10,7 +10,6 @@ public class PromoTests
 	[Fact]
 	public void PromoPanelShowsAfterThreeLaunchesAndAUnitOpensItsAppLink()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Poker, false);
 		PlayerPrefs.SetInt("isReturningPlayer_Poker", 1);
 		for (int launch = 2; launch <= 4; launch++) {

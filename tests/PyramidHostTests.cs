@@ -7,7 +7,6 @@ public class PyramidHostTests
 	[Fact]
 	public void ARoundDealsParksClearsAKingAndPairsUndoesAndEndsInTheSummary()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Pyramid, false, null);
 		PlayerPrefs.SetInt("FTUE_seen_pyramid", 1);
 		UnityEngine.Random.InitState(57);

@@ -39,8 +39,7 @@ public class PyramidRulesTests
 	[Fact]
 	public void RedrawsCostOnceTheFreeOnesAreUsedAndUndoGivesOneBack()
 	{
-		EngineHost.Reset();
-		EngineHost.RegisterAsset(ScriptableObject.CreateInstance<TetherBuildConfig>(), "TetherBuildConfig");
+		Cards.config();
 		PyramidGameSession game = new PyramidGameSession();
 		game.addSolitaireParams(-1, -1, -1, -1, -1, -1, -1, -1, -1, 1);
 		game.score = 70f;

@@ -46,7 +46,6 @@ public class ShellTests
 	[Fact]
 	public void HelpPagesToDoneThenTheDealFollowsAndHelpOpensOnlyOnce()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Klondike, false);
 		HostApp.Execute("press HomeScreenController.PlayCurrent");
 		HostApp.Wait(1f);
@@ -77,7 +76,6 @@ public class ShellTests
 	[InlineData(true)]
 	public void PauseAndBackgroundStopTheClockUntilResumed(bool skillz)
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Klondike, skillz);
 		SolitaireGameController game = play(skillz);
 		HostApp.Execute("tap drawStack");
@@ -95,10 +93,14 @@ public class ShellTests
 		Assert.False(game.pauseGameDialog.gameObject.activeInHierarchy);
 
 		HostApp.Execute("pause");
+		HostApp.Execute("tap drawStack");
 		HostApp.Execute("wait 2");
 		HostApp.Execute("resume");
 		HostApp.Execute("wait 2");
 		Assert.Equal(skillz, clock == game.timerView.tm_timer.text);
 		Assert.Equal(skillz, game.pauseGameDialog.gameObject.activeInHierarchy);
+		// input is off in the background, and back on in the foreground only for a solo round
+		HostApp.Execute("tap drawStack");
+		Assert.Equal(drawn - (skillz ? 0 : 3), game.drawStack.numCards());
 	}
 }

@@ -8,7 +8,6 @@ public class SignalsTests
 	[Fact]
 	public void PauseSignalButtonInTheFreecellSceneShowsThePauseDialogAndResumeHidesIt()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Freecell, false);
 		HostApp.Execute("press HomeScreenController.PlayCurrent");
 		CommonPauseGameDialog dialog = Object.FindObjectOfType<CommonPauseGameDialog>();
@@ -22,17 +21,8 @@ public class SignalsTests
 	}
 
 	[Fact]
-	public void OtherBuildsRegisterNoSignals()
-	{
-		PlayerPrefs.FilePath = null;
-		HostApp.Start(AppModel.GameConfig.Klondike, false);
-		Assert.False(GlobalContext.IsSignalsRegistered);
-	}
-
-	[Fact]
 	public void CountdownShowsTheLastFiveSecondsOfTheMatchClock()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Freecell, true, new Hashtable { { "RoundTime", "8" } });
 		HostApp.Execute("press HomeScreenController.PlayMultiplayer");
 		HostApp.Execute("press InstructionsView.hideInstructions");

@@ -12,7 +12,6 @@ public class SkillzTests
 	[InlineData(false, "10:00")]
 	public void MatchTakesItsRoundTimeAndReportsTheScoreBeforeGoingHome(bool skillz, string clock)
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Klondike, skillz, new Hashtable { { "RoundTime", "120" } });
 		string output = HostApp.Execute(skillz ? "press HomeScreenController.PlayMultiplayer" : "press HomeScreenController.PlayCurrent");
 		HostApp.Wait(1f);
@@ -40,7 +39,6 @@ public class SkillzTests
 	[Fact]
 	public void FirstPokerLaunchWithSkillzStartsAMatch()
 	{
-		PlayerPrefs.FilePath = null;
 		string output = HostApp.Start(AppModel.GameConfig.Poker, true) + HostApp.Execute("wait 3");
 		Assert.Contains("Skillz: match begins", output);
 		Assert.Equal("pokerGameScene", EngineHost.ActiveSceneName);

@@ -24,7 +24,6 @@ public class SpiderHostTests
 	[Fact]
 	public void ARoundDealsSpadesDrawsMovesRunsUndoesWithTheFlipCostAndEndsInTheSummary()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Spider, false, null);
 		UnityEngine.Random.InitState(25);
 		string output = HostApp.Execute("press HomeScreenController.PlayCurrent");
@@ -34,7 +33,9 @@ public class SpiderHostTests
 		Assert.Equal(new[] { 5, 5, 5, 5, 5, 5, 4, 4 }, game.tableStacks.Select(s => s.numCards()));
 		Assert.All(game.tableStacks, s => Assert.Equal(s.numCards() - 1, s.numCardsDown()));
 		Assert.Equal(40, game.drawStacks[0].numCards());
+		// six suits of spades
 		Assert.All(game.tableStacks.Concat(game.drawStacks).SelectMany(s => s.cards), c => Assert.Equal(Card.Suit.Spades, c.model.suit));
+		Assert.All(game.tableStacks.Concat(game.drawStacks).SelectMany(s => s.cards).GroupBy(c => c.model.val), g => Assert.Equal(6, g.Count()));
 
 		output += HostApp.Execute("tap drawStacks[0]");
 		Assert.Equal(32, game.drawStacks[0].numCards());
@@ -66,7 +67,6 @@ public class SpiderHostTests
 	[Fact]
 	public void ClearingTheLastRunEndsTheRoundAsCompleteWithTheGameDoneBonus()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.Spider, false, null);
 		HostApp.Execute("press HomeScreenController.PlayCurrent");
 		HostApp.Execute("press InstructionsView.hideInstructions");

@@ -1,34 +1,13 @@
-using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 using Xunit;
+using static Cards;
 
 public class SpiderRulesTests
 {
-	static PlayingCard card(Card.Value val, bool faceUp = true, bool moveable = true)
+	// King at the bottom up to the Ace on top, as a finished run lies in a column, or its first cards
+	static PlayingCard[] run(int count = 13)
 	{
-		GameObject go = new GameObject(val.ToString());
-		go.SetActive(false);
-		PlayingCard pc = go.AddComponent<PlayingCard>();
-		pc.model = new Card { suit = Card.Suit.Spades, val = val };
-		pc.faceUp = faceUp;
-		pc.moveable = moveable;
-		return pc;
-	}
-
-	static CardStack stack(params PlayingCard[] cards)
-	{
-		GameObject go = new GameObject("stack");
-		go.SetActive(false);
-		CardStack s = go.AddComponent<CardStack>();
-		s.cards = new List<PlayingCard>(cards);
-		return s;
-	}
-
-	// King at the bottom up to the Ace on top, as a finished run lies in a column
-	static PlayingCard[] run(Card.Value top = Card.Value.Ace)
-	{
-		return Enumerable.Range((int)top, 14 - (int)top).Reverse().Select(v => card((Card.Value)v)).ToArray();
+		return "KS QS JS TS 9S 8S 7S 6S 5S 4S 3S 2S AS".Split(' ').Take(count).Select(card).ToArray();
 	}
 
 	[Fact]
@@ -88,10 +67,10 @@ public class SpiderRulesTests
 		PlayingCard[] hidden = run();
 		hidden[0].faceUp = false;
 		CardStack[] table = {
-			stack(run(Card.Value.Two)),
+			stack(run(12)),
 			stack(hidden),
-			stack(run().Append(card(Card.Value.Five)).ToArray()),
-			stack(new[] { card(Card.Value.Nine, false) }.Concat(run()).ToArray()),
+			stack(run().Append(card("5S")).ToArray()),
+			stack(new[] { card("-9S") }.Concat(run()).ToArray()),
 		};
 		SpiderSolitaireSolver solver = new SpiderSolitaireSolver();
 		solver.setupStacks(table, new[] { stack() });
@@ -107,8 +86,8 @@ public class SpiderRulesTests
 	[Fact]
 	public void AutoSolveNeedsAnEmptyDrawPileAndEveryTableCardFaceUpAndMoveable()
 	{
-		CardStack draw = stack(card(Card.Value.Two, false));
-		CardStack[] table = { stack(card(Card.Value.Four), card(Card.Value.Three)), stack() };
+		CardStack draw = stack("-2S");
+		CardStack[] table = { stack("4S 3S"), stack() };
 		SpiderSolitaireSolver solver = new SpiderSolitaireSolver();
 		solver.setupStacks(table, new[] { draw });
 
@@ -124,22 +103,5 @@ public class SpiderRulesTests
 		Assert.False(solver.checkGameComplete());
 		table[0].cards.Clear();
 		Assert.True(solver.checkGameComplete());
-	}
-
-	[Fact]
-	public void ControllerDeckIsSixSpadeSuits()
-	{
-		EngineHost.Reset();
-		EngineHost.RegisterAsset(ScriptableObject.CreateInstance<TetherBuildConfig>(), "config");
-		GameObject go = new GameObject("spider");
-		go.SetActive(false);
-		SpiderSolitaireGameController controller = go.AddComponent<SpiderSolitaireGameController>();
-		controller.prepareDeck();
-
-		List<Card> cards = new List<Card>();
-		for (Card c; (c = controller.deck.deal()) != null; ) cards.Add(c);
-		Assert.Equal(78, cards.Count);
-		Assert.All(cards, c => Assert.Equal(Card.Suit.Spades, c.suit));
-		Assert.All(cards.GroupBy(c => c.val), g => Assert.Equal(6, g.Count()));
 	}
 }

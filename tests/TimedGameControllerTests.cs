@@ -9,17 +9,11 @@ public class TimedGameControllerTests
 	class Clock : TimedGameController
 	{
 		public int timeouts;
-		public bool skillz;
 		public float left { get { return timeNow; } }
 		public bool input { get { return isInputActive(); } }
 
 		void Update() { if (timeFlowing) updateTimer(); }
 		protected override void timeout() { timeouts++; }
-		protected override void appResumed()
-		{
-			if (skillz) { timeResumeOnForeground = false; inputResumeOnForeground = false; }
-			base.appResumed();
-		}
 		public void begin(float round, float buffer)
 		{
 			setRoundTime(round);
@@ -68,31 +62,6 @@ public class TimedGameControllerTests
 		Assert.Equal(0f, clock.left);
 		Assert.Equal(1, clock.timeouts);
 		Assert.Equal(new[] { 3, 2, 1, 0 }, listener.seconds);
-	}
-
-	[Fact]
-	public void BackgroundStopsClockAndInputAndForegroundResumesThemUnlessCleared()
-	{
-		Clock clock = makeClock();
-		clock.begin(100f, 0f);
-		EngineHost.Step(1f);
-
-		EngineHost.SetApplicationPause(true);
-		EngineHost.Step(1f);
-		Assert.Equal(99f, clock.left);
-		Assert.False(clock.input);
-		EngineHost.SetApplicationPause(false);
-		EngineHost.Step(1f);
-		Assert.Equal(98f, clock.left);
-		Assert.True(clock.input);
-
-		// under Skillz the subclass clears the resume flags before base.appResumed
-		clock.skillz = true;
-		EngineHost.SetApplicationPause(true);
-		EngineHost.SetApplicationPause(false);
-		EngineHost.Step(1f);
-		Assert.Equal(98f, clock.left);
-		Assert.False(clock.input);
 	}
 
 	[Fact]

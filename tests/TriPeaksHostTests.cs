@@ -12,7 +12,6 @@ public class TriPeaksHostTests
 	[Fact]
 	public void ARoundDealsKeepsCoveredCardsTurnsUncoveredOnesDrawsUndoesAndEndsInTheSummary()
 	{
-		PlayerPrefs.FilePath = null;
 		HostApp.Start(AppModel.GameConfig.TriPeaks, false);
 		UnityEngine.Random.InitState(3);
 		HostApp.Execute("press HomeScreenController.PlayCurrent");

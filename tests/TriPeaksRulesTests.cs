@@ -1,32 +1,12 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Cards;
 
 public class TriPeaksRulesTests
 {
-	static PlayingCard card(Card.Value v, bool faceUp)
-	{
-		GameObject go = new GameObject("card");
-		go.SetActive(false);
-		PlayingCard pc = go.AddComponent<PlayingCard>();
-		pc.model = new Card(v, Card.Suit.Clubs);
-		pc.faceUp = faceUp;
-		return pc;
-	}
-
-	static CardStack stack(params PlayingCard[] cards)
-	{
-		GameObject go = new GameObject("stack");
-		go.SetActive(false);
-		CardStack cs = go.AddComponent<CardStack>();
-		cs.cards = new List<PlayingCard>(cards);
-		return cs;
-	}
-
 	static TriPeaksSolitaireGameSession session()
 	{
-		EngineHost.Reset();
-		EngineHost.RegisterAsset(ScriptableObject.CreateInstance<TetherBuildConfig>(), "TetherBuildConfig");
+		config();
 		TriPeaksSolitaireGameSession game = new TriPeaksSolitaireGameSession();
 		game.setDefaultParams();
 		return game;
@@ -73,8 +53,7 @@ public class TriPeaksRulesTests
 		GameObject go = new GameObject("tripeaks");
 		go.SetActive(false);
 		TriPeaksSolitaireGameController.instance = go.AddComponent<TriPeaksSolitaireGameController>();
-		CardStack peak = stack(card(Card.Value.Ace, false)), row = stack(card(Card.Value.Five, true));
-		CardStack waste = stack(card(Card.Value.King, true)), free = stack(), draw = stack();
+		CardStack peak = stack("-AC"), row = stack("5C"), waste = stack("KC"), free = stack(), draw = stack();
 		TriPeaksSolitaireSolitaireSolver solver = new TriPeaksSolitaireSolitaireSolver();
 		solver.setupStacks(new CardStack[] { peak, row }, draw, waste, free);
 		Assert.True(solver.checkGameOutOfMoves());

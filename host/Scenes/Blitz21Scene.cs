@@ -47,14 +47,8 @@ public static partial class Scenes {
 		for (int i = 0; i < 3; i++) {
 			timer.strikeChildren[i] = SceneBuilder.Child("strikeChildren[" + i + "]", timer.strikeParents[i].transform);
 		}
-		timer.comboSprites = new Sprite[4];
-		for (int i = 0; i < timer.comboSprites.Length; i++) {
-			timer.comboSprites[i] = SceneBuilder.Sprite("comboSprites[" + i + "]");
-		}
-		timer.streakSprites = new Sprite[7];
-		for (int i = 0; i < timer.streakSprites.Length; i++) {
-			timer.streakSprites[i] = SceneBuilder.Sprite("streakSprites[" + i + "]");
-		}
+		timer.comboSprites = SceneBuilder.Sprites("comboSprites", 4);
+		timer.streakSprites = SceneBuilder.Sprites("streakSprites", 7);
 		timer.streakPrefab = SceneBuilder.Prefab(SceneBuilder.Make<Blitz21StreakBonusView>("streakPrefab").gameObject);
 		SceneBuilder.Fill(timer);
 

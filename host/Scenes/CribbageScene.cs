@@ -17,7 +17,7 @@ public static partial class Scenes {
 		timer.bonusPrefab = SceneBuilder.Prefab(SceneBuilder.Make<PokerStreakBonusView>("bonusPrefab").gameObject);
 		SceneBuilder.Fill(timer);
 		timer.maxPegs = CribbageGameSession.MaxPegScore;
-		timer.parentHoles71 = transforms(SceneBuilder.Objects("parentHoles71", timer.maxPegs, timer.parentRow1));
+		timer.parentHoles71 = transforms("parentHoles71", timer.maxPegs, timer.parentRow1);
 		timer.pegs = SceneBuilder.Objects("pegs", 2, timer.transform);
 		timer.pegImages = new[] { timer.pegs[0].AddComponent<Image>(), timer.pegs[1].AddComponent<Image>() };
 		timer.strikeParents = SceneBuilder.Objects("strikeParents", 3, timer.transform);
@@ -25,8 +25,8 @@ public static partial class Scenes {
 		for (int i = 0; i < 3; i++) {
 			timer.strikeChildren[i] = SceneBuilder.Child("strike", timer.strikeParents[i].transform);
 		}
-		timer.comboSprites = sprites("comboSprites", 11);
-		timer.streakSprites = sprites("streakSprites", 2);
+		timer.comboSprites = SceneBuilder.Sprites("comboSprites", 11);
+		timer.streakSprites = SceneBuilder.Sprites("streakSprites", 2);
 
 		game.cpuStack = Stack("cpuStack", root, CardStack.StackType.Hand, CardStack.Rule.Random, CardStack.StackStyle.Horizontal);
 		Place(game.cpuStack, new Vector2(0f, 0.72f), new Vector2(0.2f, 0.82f));
@@ -61,18 +61,7 @@ public static partial class Scenes {
 		CribbagePhaseTracker phases = game.phaseTracker;
 		phases.stages = SceneBuilder.Array<CribbagePhaseTrackerStage>("stages", 5, phases.transform);
 		phases.stageHelp = SceneBuilder.Objects("stageHelp", 5, phases.helpParent.transform);
-		game.tipView.pointerPositions = transforms(SceneBuilder.Objects("pointerPositions", 2, game.tipView.transform));
+		game.tipView.pointerPositions = transforms("pointerPositions", 2, game.tipView.transform);
 		game.handSummaryView.formulaRows = SceneBuilder.Array<TMPro.TMP_Text>("formulaRows", 8, game.handSummaryView.formulaParent);
-
-		Transform[] transforms(GameObject[] objects) {
-			return System.Array.ConvertAll(objects, o => o.transform);
-		}
-		Sprite[] sprites(string name, int count) {
-			var items = new Sprite[count];
-			for (int i = 0; i < count; i++) {
-				items[i] = SceneBuilder.Sprite(name + "[" + i + "]");
-			}
-			return items;
-		}
 	}
 }

@@ -9,7 +9,6 @@ public static partial class Scenes {
 	/// Image and the streak bonus view that the timer view fills in.
 	/// </summary>
 	static void Golf() {
-		SceneBuilder.Beside["GolfTimerView.streakPrefab"] = typeof(GolfStreakBonusView);
 		GolfSolitaireGameController game = SceneBuilder.Add<GolfSolitaireGameController>("GolfSolitaireGameController");
 		Transform root = SceneBuilder.Stretch(game);
 		game.timerView = game.golfTimerView = SceneBuilder.Make<GolfTimerView>("golfTimerView", root);
@@ -37,9 +36,9 @@ public static partial class Scenes {
 
 	/// <summary>The Golf timer view (Golf and TriPeaks): one combo and streak sprite each, the stack bonus pop-up's Image.</summary>
 	static void GolfTimer(GolfTimerView view) {
-		view.comboSprites = new Sprite[] { SceneBuilder.Sprite("comboSprites[0]") };
-		view.streakSprites = new Sprite[] { SceneBuilder.Sprite("streakSprites[0]") };
-		view.streakSpriteSubtext = new Sprite[] { SceneBuilder.Sprite("streakSpriteSubtext[0]") };
+		view.comboSprites = SceneBuilder.Sprites("comboSprites", 1);
+		view.streakSprites = SceneBuilder.Sprites("streakSprites", 1);
+		view.streakSpriteSubtext = SceneBuilder.Sprites("streakSpriteSubtext", 1);
 		SceneBuilder.Make<Image>("image", view.bonusAddPrefab.transform);
 		SceneBuilder.Fill(view.streakPrefab.GetComponent<GolfStreakBonusView>());
 	}

@@ -30,7 +30,7 @@ public static partial class Scenes {
 			poker.letterTexas = SceneBuilder.Objects("letterTexas", 5, poker.transform);
 			poker.letterSolitaire = SceneBuilder.Objects("letterSolitaire", 9, poker.transform);
 			poker.pokerCards = SceneBuilder.Objects("pokerCards", 2, poker.transform);
-			poker.bulletImages = Enumerable.Range(0, 4).Select(i => SceneBuilder.Sprite("bulletImages[" + i + "]")).ToArray();
+			poker.bulletImages = SceneBuilder.Sprites("bulletImages", 4);
 			poker.bulletColors = new[] { Color.white, Color.white, Color.white, Color.white };
 			poker.crossPromoPanel = promos(poker.transform);
 			SceneBuilder.Fill(poker);
@@ -38,10 +38,10 @@ public static partial class Scenes {
 			CribbageHomeCardAnimator cards = SceneBuilder.Add<CribbageHomeCardAnimator>("CribbageHomeCardAnimator", root);
 			cards.cards = SceneBuilder.Array<HomeCard>("cards", 5, cards.transform);
 			cards.referencePosUp = transforms("referencePosUp", 5, cards.transform);
-			cards.spriteC = sprites("spriteC");
-			cards.spriteD = sprites("spriteD");
-			cards.spriteH = sprites("spriteH");
-			cards.spriteS = sprites("spriteS");
+			cards.spriteC = SceneBuilder.Sprites("spriteC", 13);
+			cards.spriteD = SceneBuilder.Sprites("spriteD", 13);
+			cards.spriteH = SceneBuilder.Sprites("spriteH", 13);
+			cards.spriteS = SceneBuilder.Sprites("spriteS", 13);
 			cards.handStrings = new[] { "5H,5C,5S,JD,5D", "7H,8C,8S,9D,AC" };
 			SceneBuilder.Fill(cards);
 			cards.loadHands();
@@ -75,9 +75,5 @@ public static partial class Scenes {
 
 	static Transform[] transforms(string name, int count, Transform parent) {
 		return SceneBuilder.Objects(name, count, parent).Select(go => go.transform).ToArray();
-	}
-
-	static Sprite[] sprites(string name) {
-		return Enumerable.Range(0, 13).Select(i => SceneBuilder.Sprite(name + "[" + i + "]")).ToArray();
 	}
 }

@@ -25,7 +25,7 @@ public static partial class Scenes {
 		for (int i = 0; i < 4; i++) {
 			timer.stageChildren[i] = SceneBuilder.Child("stageChildren[" + i + "]", timer.stageParents[i].transform);
 		}
-		timer.comboSprites = PokerSprites("comboSprites", 10);
+		timer.comboSprites = SceneBuilder.Sprites("comboSprites", 10);
 		timer.bonusPrefab = SceneBuilder.Prefab(SceneBuilder.Make<PokerStreakBonusView>("bonusPrefab").gameObject);
 		timer.stagePrefab = SceneBuilder.Prefab(SceneBuilder.Make<PokerStageView>("stagePrefab").gameObject);
 		SceneBuilder.Fill(timer);
@@ -65,10 +65,10 @@ public static partial class Scenes {
 		}
 		SceneBuilder.Fill(summary);
 		PokerSummaryBestHandView best = summary.bestHandView;
-		best.spriteC = PokerSprites("spriteC", 13);
-		best.spriteD = PokerSprites("spriteD", 13);
-		best.spriteH = PokerSprites("spriteH", 13);
-		best.spriteS = PokerSprites("spriteS", 13);
+		best.spriteC = SceneBuilder.Sprites("spriteC", 13);
+		best.spriteD = SceneBuilder.Sprites("spriteD", 13);
+		best.spriteH = SceneBuilder.Sprites("spriteH", 13);
+		best.spriteS = SceneBuilder.Sprites("spriteS", 13);
 		best.bestCardsGame = SceneBuilder.Array<Image>("bestCardsGame", 5, best.bestGameParent.transform);
 		best.bestCardsToday = SceneBuilder.Array<Image>("bestCardsToday", 5, best.bestTodayParent.transform);
 		best.bestCardsAlltime = SceneBuilder.Array<Image>("bestCardsAlltime", 5, best.bestAlltimeParent.transform);
@@ -100,13 +100,5 @@ public static partial class Scenes {
 		SceneBuilder.Fill(view);
 		Place(view, anchorMin, anchorMax);
 		return view;
-	}
-
-	static Sprite[] PokerSprites(string name, int count) {
-		var sprites = new Sprite[count];
-		for (int i = 0; i < count; i++) {
-			sprites[i] = SceneBuilder.Sprite(name + "[" + i + "]");
-		}
-		return sprites;
 	}
 }

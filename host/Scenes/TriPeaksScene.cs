@@ -9,7 +9,6 @@ public static partial class Scenes {
 	/// the waste and the free cell. The Golf timer view is also the base timerView.
 	/// </summary>
 	static void TriPeaks() {
-		SceneBuilder.Beside["GolfTimerView.streakPrefab"] = typeof(GolfStreakBonusView);
 		TriPeaksSolitaireGameController game = SceneBuilder.Add<TriPeaksSolitaireGameController>("TriPeaksSolitaireGameController");
 		Transform root = SceneBuilder.Stretch(game);
 		game.timerView = game.golfTimerView = SceneBuilder.Make<GolfTimerView>("golfTimerView", root);

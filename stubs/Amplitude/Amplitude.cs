@@ -1,4 +1,4 @@
-// Stands in for the Amplitude analytics SDK: init prints the API key and logEvent the event to standard output instead of sending them.
+// Stands in for the Amplitude analytics SDK: logEvent prints the event to standard output instead of sending it; init sets nothing up.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +9,6 @@ public class Amplitude {
 	public bool logging;
 
 	public void init(string apiKey) {
-		Console.WriteLine("Amplitude: init " + apiKey);
 	}
 
 	public void logEvent(string evt, Dictionary<string, object> properties) {

@@ -40,15 +40,11 @@ namespace SimpleSignals {
 			manager.bound.Remove(o);
 		}
 
-		// Calls, in binding order, each bound object's methods marked [ListenTo(typeof(T))]; a destroyed listener is dropped.
+		// Calls, in binding order, each bound object's methods marked [ListenTo(typeof(T))].
 		public void Invoke<T>(params object[] args) where T : Signal {
 			if (!signalTypes.Contains(typeof(T)))
 				throw new InvalidOperationException("Signal " + typeof(T).Name + " is not registered");
 			foreach (object o in bound.ToArray()) {
-				if (o is UnityEngine.Object u && u == null) {
-					bound.Remove(o);
-					continue;
-				}
 				foreach (MethodInfo m in o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
 					foreach (ListenToAttribute a in m.GetCustomAttributes<ListenToAttribute>()) {
 						if (a.SignalType == typeof(T))

@@ -1,4 +1,4 @@
-// Stands in for Sirenix Odin Inspector: the inspector attributes and enums the project uses; they carry no behaviour.
+// Stands in for Sirenix Odin Inspector: the inspector attributes, enums and ValueDropdownList the project uses; they carry no behaviour.
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stands in for the Skillz SDK's SkillzCrossPlatform: a local match with no server, its scores printed.
+// Stands in for the Skillz SDK's SkillzCrossPlatform: a local match with no server, its scores printed, and its seeded Random.
 using System;
 using System.Collections;
 using SkillzSDK;
@@ -13,7 +13,6 @@ public static class SkillzCrossPlatform {
 
 	static SkillzMatchDelegate matchDelegate;
 	static bool matchInProgress;
-	static float sfxVolume, musicVolume;
 
 	public static void LaunchSkillz(SkillzMatchDelegate skillzDelegate) {
 		matchDelegate = skillzDelegate;
@@ -65,12 +64,11 @@ public static class SkillzCrossPlatform {
 		return new Player();
 	}
 
+	// Skillz's own sounds; there are none here.
 	public static void setSFXVolume(float volume) {
-		sfxVolume = volume;
 	}
 
 	public static void setSkillzMusicVolume(float volume) {
-		musicVolume = volume;
 	}
 
 	public static class Random {

@@ -5,10 +5,10 @@ namespace UnityEngine.UI {
 		public Vector2 cellSize = new Vector2(100f, 100f);
 		public Vector2 spacing = Vector2.zero;
 
-		// Unity lays out before each frame is drawn; here LateUpdate does it, and the host may call it too.
+		// Unity lays out before each frame is drawn; here LateUpdate does it.
 		// Active children fill the cells row by row from the top-left, as many to a row as the width holds,
 		// each anchored at the top-left and sized to its cell, as Unity does.
-		public void LateUpdate() {
+		void LateUpdate() {
 			Rect area = ((RectTransform)transform).rect;
 			int cols = Mathf.Max(1, Mathf.FloorToInt((area.width + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
 			int n = 0;

@@ -25,7 +25,7 @@ namespace UnityEngine.Networking {
 		public UnityWebRequestAsyncOperation SendWebRequest() {
 			isNetworkError = true;
 			error = "no network";
-			return new UnityWebRequestAsyncOperation { isDone = true };
+			return new UnityWebRequestAsyncOperation();
 		}
 	}
 

@@ -29,15 +29,14 @@ namespace UnityEngine {
 
 		// Unity destroys at the end of the frame; EngineHost.Step does it after LateUpdate.
 		public static void Destroy(Object obj) {
-			if (obj) EngineHost.pendingDestroy.Add(obj);
+			EngineHost.pendingDestroy.Add(obj);
 		}
 
 		public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
 
 		// A scene load keeps the root objects so marked; marking a child keeps nothing, as in Unity.
 		public static void DontDestroyOnLoad(Object target) {
-			GameObject go = target is Component c ? c.gameObject : target as GameObject;
-			if (go) go.dontDestroy = true;
+			((GameObject)target).dontDestroy = true;
 		}
 
 		// The first one on an active object, in the order of EngineHost.FindAll.
@@ -57,13 +56,7 @@ namespace UnityEngine {
 		// hierarchy point to their clones; those outside stay. Awake/OnEnable run once the clone is complete.
 		static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation) {
 			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-			GameObject source = original is Component oc ? oc.gameObject : original as GameObject;
-			if (source == null) {
-				Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-				copyFields(original, copy, map, 0);
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			GameObject source = original is Component oc ? oc.gameObject : (GameObject)original;
 			GameObject clone;
 			EngineHost.suspend++;
 			try {
@@ -85,7 +78,7 @@ namespace UnityEngine {
 
 		static GameObject cloneTree(GameObject source, Dictionary<Object, Object> map) {
 			var go = new GameObject(source.name);
-			go.activeSelf = source.activeSelf;
+			go.activeSelfFlag = source.activeSelfFlag;
 			map[source] = go;
 			map[source.transform] = go.transform;
 			go.transform.copyFrom(source.transform);
@@ -204,7 +197,7 @@ namespace UnityEngine {
 		public Transform transform { get { return rect; } }
 		public GameObject gameObject { get { return this; } }
 
-		public bool activeSelf { get { return activeSelfFlag; } internal set { activeSelfFlag = value; } }
+		public bool activeSelf { get { return activeSelfFlag; } }
 
 		// A prefab made with EngineHost.MakePrefab is outside the scene: never active in the hierarchy.
 		public bool activeInHierarchy {
@@ -230,10 +223,9 @@ namespace UnityEngine {
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-		// The object already has its (Rect)Transform. Components named by [RequireComponent] come first.
-		// Awake and OnEnable run at once when the object is active; Start comes before its first Update.
+		// Components named by [RequireComponent] come first. Awake and OnEnable run at once when the
+		// object is active; Start comes before its first Update.
 		public Component AddComponent(Type type) {
-			if (typeof(Transform).IsAssignableFrom(type)) return rect;
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			Component c = attach(type);

@@ -88,8 +88,6 @@ namespace UnityEngine {
 			suspend++;
 			try {
 				scenes[name]();
-			} catch (Exception e) {
-				Debug.LogException(e);
 			} finally {
 				suspend--;
 			}
@@ -183,7 +181,7 @@ namespace UnityEngine {
 			}
 		}
 
-		// OnDisable and OnDestroy (for those that woke) first, then the objects count as destroyed.
+		// OnDisable first, then the objects count as destroyed. Destroy is given GameObjects, DestroyImmediate a MonoBehaviour.
 		internal static void DestroyNow(Object o) {
 			if (!o) return;
 			if (o is GameObject go) {
@@ -191,17 +189,12 @@ namespace UnityEngine {
 				if (go.destroyed) return;
 				go.transform.siblingsRemove();
 				markDestroyed(go);
-			} else if (o is MonoBehaviour mb) {
+			} else {
+				var mb = (MonoBehaviour)o;
 				notifyOne(mb);
 				mb.gameObject.components.Remove(mb);
 				behaviours.Remove(mb);
 				mb.destroyed = true;
-			} else if (o is Component c) {
-				if (c is Transform) return;
-				c.gameObject.components.Remove(c);
-				c.destroyed = true;
-			} else {
-				o.destroyed = true;
 			}
 		}
 
@@ -217,7 +210,6 @@ namespace UnityEngine {
 				mb.live = false;
 				send(mb, "OnDisable");
 			}
-			if (mb.awoken) send(mb, "OnDestroy");
 		}
 
 		static void markDestroyed(GameObject go) {
@@ -232,7 +224,7 @@ namespace UnityEngine {
 			foreach (Transform child in go.transform.children) markDestroyed(child.gameObject);
 		}
 
-		static readonly string[] messages = { "Awake", "OnEnable", "OnDisable", "Start", "Update", "LateUpdate", "OnDestroy", "OnApplicationPause" };
+		static readonly string[] messages = { "Awake", "OnEnable", "OnDisable", "Start", "Update", "LateUpdate", "OnApplicationPause" };
 		static readonly Dictionary<Type, MethodInfo[]> methodCache = new Dictionary<Type, MethodInfo[]>();
 
 		// Messages are found by name on the behaviour's own classes, public or not, the most derived first.
@@ -264,7 +256,6 @@ namespace UnityEngine {
 		static bool ready(Coroutine c) {
 			if (frame < c.notBeforeFrame || now < c.resumeAt) return false;
 			if (c.wait is Coroutine other) return other.done;
-			if (c.wait is AsyncOperation op) return op.isDone;
 			return true;
 		}
 
@@ -329,9 +320,8 @@ namespace UnityEngine {
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class AsyncOperation : YieldInstruction {
-		public bool isDone { get; internal set; }
-	}
+	// Done at once: the only one is a web request, which fails at once.
+	public class AsyncOperation : YieldInstruction { }
 
 	// Yielded, it runs as a nested routine until keepWaiting is false.
 	public abstract class CustomYieldInstruction : IEnumerator {

@@ -72,7 +72,7 @@ namespace UnityEngine {
 		public static void Quit() { Console.WriteLine("Application.Quit"); }
 	}
 
-	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+	public enum RuntimePlatform { Android = 11 }
 
 	// A portrait phone; the host may set another size.
 	public static class Screen {
@@ -101,7 +101,7 @@ namespace UnityEngine {
 		public TouchPhase phase { get; set; }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began }
 
 	public enum KeyCode { Escape = 27, D = 100 }
 
@@ -122,22 +122,17 @@ namespace UnityEngine {
 		}
 	}
 
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute {
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
 	public class HideInInspector : Attribute { }
 
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute {
 		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 	}
 
-	[AttributeUsage(AttributeTargets.Class)]
 	public class CreateAssetMenuAttribute : Attribute {
 		public string fileName { get; set; }
 		public string menuName { get; set; }
@@ -150,8 +145,8 @@ namespace UnityEngine.SocialPlatforms {
 	}
 }
 
+// The project only names this namespace (in a using); one type makes it exist.
 namespace UnityEngine.Serialization {
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class FormerlySerializedAsAttribute : Attribute {
 		public FormerlySerializedAsAttribute(string oldName) { }
 	}

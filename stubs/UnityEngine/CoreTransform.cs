@@ -11,8 +11,6 @@ namespace UnityEngine {
 		Quaternion lr = Quaternion.identity;
 		Vector3 ls = Vector3.one;
 
-		internal Transform() { }
-
 		public virtual Vector3 localPosition { get { return lp; } set { lp = value; } }
 		public Vector3 localScale { get { return ls; } set { ls = value; } }
 		public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
@@ -116,8 +114,6 @@ namespace UnityEngine {
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
 		public Vector2 anchoredPosition;
-
-		internal RectTransform() { }
 
 		Rect parentRect() {
 			if (parentT is RectTransform p) return p.rect;

@@ -44,8 +44,6 @@ namespace UnityEngine {
 	public struct GradientColorKey {
 		public Color color;
 		public float time;
-
-		public GradientColorKey(Color color, float time) { this.color = color; this.time = time; }
 	}
 
 	public class Gradient {

@@ -43,18 +43,13 @@ namespace UnityEngine {
 
 	public struct Keyframe {
 		public float time, value;
-
-		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
 	public class AnimationCurve {
-		public Keyframe[] keys;
+		public Keyframe[] keys = new Keyframe[0];
 
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		// Linear between the keys (in time order), held past the ends; no keys give 0.
+		// Linear between the keys (in time order), held past the ends.
 		public float Evaluate(float time) {
-			if (keys.Length == 0) return 0f;
 			if (time <= keys[0].time) return keys[0].value;
 			for (int i = 1; i < keys.Length; i++) {
 				if (time <= keys[i].time) {

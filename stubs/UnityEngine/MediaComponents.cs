@@ -1,19 +1,8 @@
 // Stands in for Unity's render and physics components (Camera, Canvas, CanvasGroup, SpriteRenderer, TrailRenderer, Rigidbody, Rigidbody2D, Gizmos): they keep their values and draw nothing.
-using System.Collections.Generic;
-
 namespace UnityEngine {
 	public class Camera : Behaviour {
-		static readonly List<Camera> cameras = new List<Camera>();
-
-		public Camera() { cameras.Add(this); }
-
-		// The first live camera made, enabled and active (the scene has no tags to mark "MainCamera").
-		public static Camera main {
-			get {
-				cameras.RemoveAll(c => c == null);
-				return cameras.Find(c => c.enabled && c.gameObject.activeInHierarchy);
-			}
-		}
+		// The first enabled camera in the scene (the scene has no tags to mark "MainCamera").
+		public static Camera main { get { return EngineHost.FindAll<Camera>().Find(c => c.enabled); } }
 
 		// Screen and world share x and y (one world unit a pixel); the ray looks along +z from the camera's depth.
 		public Ray ScreenPointToRay(Vector3 pos) { return new Ray(new Vector3(pos.x, pos.y, transform.position.z), Vector3.forward); }
