@@ -48,10 +48,7 @@ public static class HostApp {
 				return 2;
 			}
 		}
-		Start(config, skillz, rules);
-		if (seed.HasValue) {
-			UnityEngine.Random.InitState(seed.Value);
-		}
+		Start(config, skillz, rules, seed);
 		string line;
 		while (!Quit && (line = Console.In.ReadLine()) != null) {
 			if (line.Trim().Length == 0) {
@@ -66,12 +63,15 @@ public static class HostApp {
 	/// <summary>
 	/// A fresh start: the config asset as the build would have it (the asset's own ActiveConfig
 	/// unless one is given; SkillzEnabled), the match rules for the Skillz stand-in, the screen in
-	/// the build's orientation, the scenes, then the home scene and a second of frames. Returns what
-	/// was printed meanwhile.
+	/// the build's orientation, the scenes, Random's seed if one is given, then the home scene and a
+	/// second of frames. Returns what was printed meanwhile.
 	/// </summary>
-	public static string Start(AppModel.GameConfig? config = null, bool skillz = true, Hashtable rules = null) {
+	public static string Start(AppModel.GameConfig? config = null, bool skillz = true, Hashtable rules = null, int? seed = null) {
 		return capture(() => {
 			EngineHost.Reset();
+			if (seed.HasValue) {
+				UnityEngine.Random.InitState(seed.Value);
+			}
 			Quit = false;
 			var asset = ScriptableObject.CreateInstance<TetherBuildConfig>();
 			asset.name = "TetherBuildConfig";

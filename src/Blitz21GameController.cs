@@ -1722,6 +1722,7 @@ public class Blitz21GameController : TimedGameController, ICardGameDelegate, IIn
 
 	private void getGameParameters()
 	{
+		game.multiplayer = MultiplayerModel.IsMatchInProgress();
 		// Parameters from multiplayer take precedence if available
 		if (MultiplayerModel.IsMatchInProgress())
 		{

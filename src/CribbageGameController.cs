@@ -2408,6 +2408,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 	/// </summary>
 	private void getGameParameters()
 	{
+		game.multiplayer = MultiplayerModel.IsMatchInProgress();
 		if (MultiplayerModel.IsMatchInProgress())
 		{
 			Dictionary<string, string> matchRules = MultiplayerModel.GetMatchRules();

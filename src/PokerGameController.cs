@@ -1919,6 +1919,7 @@ public class PokerGameController : TimedGameController, ICardGameDelegate, IInst
 
 	void getGameParameters()
 	{
+		game.multiplayer = MultiplayerModel.IsMatchInProgress();
 		if (MultiplayerModel.IsMatchInProgress())
 		{
 			Dictionary<string, string> mRules = MultiplayerModel.GetMatchRules();

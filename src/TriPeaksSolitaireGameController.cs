@@ -1427,6 +1427,7 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
 
 	void getGameParameters()
 	{
+		game.multiplayer = MultiplayerModel.IsMatchInProgress();
 		if (MultiplayerModel.IsMatchInProgress())
 		{
 			Dictionary<string, string> rules = MultiplayerModel.GetMatchRules();

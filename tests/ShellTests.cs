@@ -102,5 +102,20 @@ public class ShellTests
 		// input is off in the background, and back on in the foreground only for a solo round
 		HostApp.Execute("tap drawStack");
 		Assert.Equal(drawn - (skillz ? 0 : 3), game.drawStack.numCards());
+
+		// Golf's scene holds its summary and dialogs hidden too, so a match shows the pause dialog
+		HostApp.Start(AppModel.GameConfig.GolfSolitaire, skillz);
+		play(skillz);
+		GolfSolitaireGameController golf = GolfSolitaireGameController.instance;
+		HostApp.Execute("wait 2");
+		HostApp.Execute("tap drawStack");
+		Assert.False(golf.pauseGameDialog.gameObject.activeInHierarchy);
+		HostApp.Execute("pause");
+		HostApp.Execute("resume");
+		Assert.Equal(skillz, golf.pauseGameDialog.gameObject.activeInHierarchy);
+		clock = golf.timerView.tm_timer.text;
+		HostApp.Execute("press GolfSolitaireGameController.unpauseGame");
+		HostApp.Execute("wait 2");
+		Assert.NotEqual(clock, golf.timerView.tm_timer.text);
 	}
 }

@@ -43,5 +43,8 @@ public class SkillzTests
 		Assert.Contains("Skillz: match begins", output);
 		Assert.Equal("pokerGameScene", EngineHost.ActiveSceneName);
 		Assert.True(MultiplayerModel.IsMatchInProgress());
+		HostApp.Execute("press InstructionsView.hideInstructions");
+		HostApp.Execute("press PokerGameController.requestEndGame");
+		Assert.Contains("game Done Poker {multiplayer=1,", HostApp.Execute("press PokerGameController.confirmEndGame 2"));
 	}
 }

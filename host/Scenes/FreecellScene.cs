@@ -30,6 +30,9 @@ public static partial class Scenes {
 		game.undoStack = Stack("undoStack", root, CardStack.StackType.Unknown, CardStack.Rule.Random);
 		SceneBuilder.Fill(game);
 		Help(game.helpView);
+		game.endGameDialog.gameObject.SetActive(false);
+		game.pauseGameDialog.gameObject.SetActive(false);
+		game.scoreSummaryView.gameObject.SetActive(false);
 		FreecellSignals(root);
 	}
 }

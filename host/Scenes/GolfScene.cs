@@ -32,6 +32,9 @@ public static partial class Scenes {
 		game.doneStack = Stack("doneStack", root, CardStack.StackType.Unknown, CardStack.Rule.Random);
 		SceneBuilder.Fill(game);
 		Help(game.helpView);
+		game.endGameDialog.gameObject.SetActive(false);
+		game.pauseGameDialog.gameObject.SetActive(false);
+		game.scoreSummaryView.gameObject.SetActive(false);
 	}
 
 	/// <summary>The Golf timer view (Golf and TriPeaks): one combo and streak sprite each, the stack bonus pop-up's Image.</summary>

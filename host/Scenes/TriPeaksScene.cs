@@ -36,5 +36,8 @@ public static partial class Scenes {
 		game.doneStack = Stack("doneStack", root, CardStack.StackType.Unknown, CardStack.Rule.Random);
 		SceneBuilder.Fill(game);
 		Help(game.helpView);
+		game.endGameDialog.gameObject.SetActive(false);
+		game.pauseGameDialog.gameObject.SetActive(false);
+		game.scoreSummaryView.gameObject.SetActive(false);
 	}
 }
