@@ -79,6 +79,10 @@ public class ActionSheet : MonoBehaviour
                 dialogTransform.position = Vector3.Lerp(start, end, pct);
             }));
         }
+        else
+        {
+            if (this.canvasGroup != null) this.canvasGroup.alpha = 1f;
+        }
     }
     public void hide(bool animated)
     {
