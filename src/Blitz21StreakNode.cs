@@ -25,6 +25,8 @@ public class Blitz21StreakNode : MonoBehaviour {
     		bonusImg.gameObject.Activate();
             StartCoroutine(Anims.scale(bonusImg.transform, 0f, 1f, scaleTime, 
                 0f, scaleMode));
+    	} else {
+    		bonusImg.transform.localScale = Vector3.one;
     	}
     }
 
