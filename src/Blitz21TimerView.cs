@@ -214,6 +214,7 @@ public class Blitz21TimerView : GameTimerView {
 			StartCoroutine(Anims.scale(wildIndicator.transform, 0f, 1.0f, 1, 0, Anims.Modes.Spring, null, null));
 		} else {
 			wildIndicator.Activate();
+			StartCoroutine(Anims.fadeIn(wildIndicator, 0f, 0f, Anims.Modes.EaseInOut, null));
 		}
 	}
 	public void hideWild(bool animated = true) {
