@@ -47,6 +47,7 @@ public class CommonHelpStepsDialog : MonoBehaviour {
             InstructionsView.hideInstructions();
             GlobalContext.Invoke<HelpStepsCompleteSignal>();
         }
+        CanvasGroup.alpha = 0;
         CanvasGroup.interactable = false;
         CanvasGroup.blocksRaycasts = false;
         isVisible = false;
