@@ -393,13 +393,14 @@ public class CribbageGameSession : GameSession
     }else{
       score += delta;
       // Example with the cap at 71: score 68 plus a delta of 6 gives 74, so delta becomes 6 - 3 =
-      // 3 and score is set to 71. If score was already above 71 from bonuses, the trim would make
-      // delta negative, so it is floored at 0.
+      // 3 and score is set to 71. If score was already above 71 from bonuses, the trim is limited
+      // to delta, so delta becomes 0 and score keeps its earlier value.
       if(score >= MaxPegScore){
-        delta -= (score - MaxPegScore);
+        float trim = Mathf.Min(score - MaxPegScore, delta);
+        delta -= trim;
         if(delta < 0)
           delta = 0;
-        score = MaxPegScore;
+        score -= trim;
       }
       scoreBase += delta;
       if(whilePegging){
