@@ -446,6 +446,8 @@ public class CribbageStageTipView : MonoBehaviour
     {
         // Every stage change clears all panels and resets the cancel flags, so only one tip can be
         // pending at a time.
+        StopAllCoroutines();
+        activeState = -1;
         parentDiscard.Deactivate();
         parentPlay.Deactivate();
         parentCount.Deactivate();
