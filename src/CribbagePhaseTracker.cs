@@ -13,6 +13,7 @@ public class CribbagePhaseTracker : MonoBehaviour
     public GameObject highlight;
     private Transform highlightTransform;
     private bool helpActive;
+    private int helpIndex;
     //--STATE
     private Phase phase;
     //--STATE-MISC
@@ -112,18 +113,20 @@ public class CribbagePhaseTracker : MonoBehaviour
     }
 
     /// <summary>
-    /// Calling again while open starts a fade-out on the current help, then shows it straight away;
-    /// that fade's callback later deactivates it and the parent.
+    /// Calling again while open does nothing for the same phase; for another phase the old help
+    /// fades out first and the new help is shown straight away.
     /// </summary>
     public void showHelp()
     {
         if (helpActive)
         {
+            if (helpIndex == (int)phase) return;
             hideHelp();
         }
         helpActive = true;
         helpParent.Activate();
         int index = (int)phase;
+        helpIndex = index;
         if (stageHelp[index] != null)
         {
             stageHelp[index].Activate();
@@ -132,18 +135,19 @@ public class CribbagePhaseTracker : MonoBehaviour
     }
 
     /// <summary>
-    /// When the current phase has no help object, helpParent is left active.
+    /// When the shown phase has no help object, helpParent is left active.
     /// </summary>
     public void hideHelp()
     {
         helpActive = false;
-        int index = (int)phase;
+        int index = helpIndex;
         if (stageHelp[index] != null)
         {
             StartCoroutine(Anims.fadeOut(stageHelp[index], 0.3f, 0, Anims.Modes.EaseInOut, () =>
             {
+                if (helpActive && index == helpIndex) return;
                 stageHelp[index].Deactivate();
-                helpParent.Deactivate();
+                if (!helpActive) helpParent.Deactivate();
             }));
         }
     }
