@@ -557,6 +557,8 @@ public class CribbageTimerView : GameTimerView {
 	/// from the gap between holes 0 and 1.
 	/// </summary>
 	private IEnumerator resetPegs() {
+		pegScores[0] = 0;
+		pegScores[1] = 0;
 		yield return null;
 
 		Vector3 pos1;
