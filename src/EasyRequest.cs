@@ -20,9 +20,9 @@ class EasyRequest
         UnityWebRequest req = UnityWebRequest.Post(endpoint, formData);
         yield return req.SendWebRequest();
         
-        // Only network-level failures take this branch. An HTTP error status still falls through
-        // to the success path and gets parsed as JSON.
-        if(req.isNetworkError) {
+        // Network-level failures and HTTP error statuses take this branch; anything else
+        // goes to the success path and gets parsed as JSON.
+        if(req.isNetworkError || req.isHttpError) {
             Debug.Log("Got Error: " + req.error);
             if(onError != null) {
                 onError(req);

@@ -17,6 +17,7 @@ namespace UnityEngine {
 namespace UnityEngine.Networking {
 	public class UnityWebRequest {
 		public bool isNetworkError { get; private set; }
+		public bool isHttpError { get { return false; } }
 		public string error { get; private set; }
 		public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
