@@ -500,6 +500,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 		foreach (CardStack cs in tableStacks) {
 			resetStackCards (cs);
 		}
+		resetStackCards (drawStack);
 		resetStackCards (wasteStack);
 		resetStackCards (freeStack);
 		resetStackCards (doneStack);

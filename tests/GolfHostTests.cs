@@ -23,6 +23,16 @@ public class GolfHostTests
 		Assert.Equal(11, game.drawStack.numCards());
 		Assert.True(game.wasteStack.topCard().faceUp && !game.drawStack.topCard().faceUp);
 
+		// a new game from the summary deals the whole deck again, the stock included
+		string[] stock = game.drawStack.cards.Select(c => c.name).ToArray();
+		HostApp.Execute("press GolfSolitaireGameController.requestEndGame");
+		HostApp.Execute("press GolfSolitaireGameController.confirmEndGame 2");
+		HostApp.Execute("wait 3");
+		HostApp.Execute("press ScoreSummaryView.newGame");
+		HostApp.Wait(4f);
+		Assert.Equal(11, game.drawStack.numCards());
+		Assert.NotEqual(stock.Take(10), game.drawStack.cards.Take(10).Select(c => c.name));
+
 		PlayingCard opened = game.wasteStack.topCard();
 		HostApp.Execute("tap drawStack");
 		Assert.Equal(9, game.drawStack.numCards());
