@@ -60,9 +60,10 @@ public class ImageModel
 
 	private void cacheImage(WWW req, string name, bool saveToFile = true)
 	{
-		if (!(req.texture == null))
+		Texture2D texture = req.texture;
+		if (!(texture == null))
 		{
-			Sprite value = Sprite.Create(req.texture, new Rect(0, 0, req.texture.width, req.texture.height), new Vector2(0.5f, 0.5f));
+			Sprite value = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			imageCache[name] = value;
 			if (saveToFile)
 			{
@@ -107,11 +108,13 @@ public class ImageModel
 	{
 		WWW req = new WWW("file:///" + filename);
 		yield return req;
-		if ((bool)req.texture)
+		Texture2D texture = req.texture;
+		if ((bool)texture)
 		{
 			Texture2D mainTexture = new Texture2D(2, 2);
 			req.LoadImageIntoTexture(mainTexture);
-			Sprite value = Sprite.Create(req.texture, new Rect(0, 0, req.texture.width, req.texture.height), new Vector2(0.5f, 0.5f));
+			UnityEngine.Object.Destroy(texture);
+			Sprite value = Sprite.Create(mainTexture, new Rect(0, 0, mainTexture.width, mainTexture.height), new Vector2(0.5f, 0.5f));
 			imageCache[cacheName] = value;
 		}
 		else
