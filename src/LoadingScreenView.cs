@@ -29,6 +29,7 @@ public class LoadingScreenView : MonoBehaviour
 
     private float       timeActivated;
     private bool        activated;
+    private Vector3?    slideHome;
 
     private void Awake()
     {
@@ -67,6 +68,14 @@ public class LoadingScreenView : MonoBehaviour
     {
         if (activated)
             return;
+
+        // Cancels any exit animation still pending from an earlier Hide.
+        StopAllCoroutines();
+        if (slideHome.HasValue)
+        {
+            transform.position = slideHome.Value;
+            slideHome = null;
+        }
 
         gameObject.SetActive(true);
         Instance.label.text = text;
@@ -130,6 +139,7 @@ public class LoadingScreenView : MonoBehaviour
                     break;
                 case EntryStyle.Slide:
                     Vector3 startPos = transform.position;
+                    slideHome = startPos;
                     Vector3 endPos = startPos;
                     // Slides right by the overlay's own world width, so it ends fully off screen.
                     endPos.x += transform.worldRect().width;
@@ -139,6 +149,7 @@ public class LoadingScreenView : MonoBehaviour
                         // Puts the overlay back at its start position so the next slide-in begins
                         // from the right place.
                         transform.position = startPos;
+                        slideHome = null;
                         gameObject.SetActive(false);
                     }));
                     break;
