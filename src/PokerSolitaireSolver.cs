@@ -720,8 +720,8 @@ public class PokerSolitaireSolver
 
 	/// <summary>
 	/// Tries pairs of candidate values from the highest down, skipping values already on the table,
-	/// and keeps the straight with the highest high card. The outer loop runs to count2 - 1, so
-	/// only pairs are tried.
+	/// and keeps the straight with the highest high card. When no two candidates off the table are
+	/// left to pair, the shared cards are tried with the one such candidate, or with none.
 	/// </summary>
 	private bool handHasStraightOptimal(ref Card.Value highCard, List<Card> models)
 	{
@@ -780,6 +780,17 @@ public class PokerSolitaireSolver
 				this.tempStack.Remove(this.sortedHandUniqueValsOptimal[index]);
 			}
 			j++;
+		}
+		if (!flag)
+		{
+			for (int m = 0; m < count2; m++)
+			{
+				if (!this.containsValue(this.tempStack, this.sortedHandUniqueValsOptimal[m].val))
+				{
+					this.addSorted(this.tempStack, this.sortedHandUniqueValsOptimal[m], true);
+				}
+			}
+			return this.tempStack.Count <= count + 1 && this.stackHasStraight(this.tempStack, false, ref highCard, models);
 		}
 		if (flag)
 		{
@@ -898,6 +909,7 @@ public class PokerSolitaireSolver
 			num = ((num != 0) ? (num - 1) : 12);
 		}
 		while (num > 0);
+		models.Clear();
 		return false;
 	}
 

@@ -74,6 +74,13 @@ public class PokerRulesTests
 		List<Card> models = new List<Card>();
 		solver.getOptimalHand(played, ref type, ref high, models);
 		Assert.Equal("Full House, 10s over 8s", PokerGameSession.HandString(type, high, models));
+
+		// every played value but the 9 is on the table: the straight needs that one card alone
+		solver.setupStacks(new[] { stack("5C 6D 7H 8S KD") });
+		played = stack("9H 5H 6C 7D 8C KH 5S 6S").cards.Select(c => c.model).ToList();
+		models.Clear();
+		solver.getOptimalHand(played, ref type, ref high, models);
+		Assert.Equal("Straight to the 9", PokerGameSession.HandString(type, high, models));
 	}
 
 	[Fact]
