@@ -18,14 +18,16 @@ public class PokerStreakNode : MonoBehaviour {
     //	FUNCTIONS
 
     public void showBonus(bool animated) {
-        // Does nothing if no bonus image is assigned. Unanimated, the image is only activated and
-        // keeps its current scale.
+        // Does nothing if no bonus image is assigned. Unanimated, the image is activated and
+        // its scale is reset to full size.
         if (this.bonusImg == null) return;
         this.bonusImg.gameObject.Activate();
         if (animated) {
             this.bonusImg.gameObject.Activate();
             // Scales from 0 to 1 using the spring mode.
             StartCoroutine(Anims.scale(this.bonusImg.transform, 0, 1, this.scaleTime, 0, this.scaleMode));
+        } else {
+            this.bonusImg.transform.localScale = Vector3.one;
         }
     }
 
