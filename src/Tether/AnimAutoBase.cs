@@ -147,14 +147,14 @@ public class AnimAutoBase : MonoBehaviour {
 		float remainder = (adjustedTime) % period;
 		float pctSpin;
 		if (reflected) {
-			int cycles = (int)Mathf.Floor (adjustedTime / animPeriod);
+			int cycles = (int)Mathf.Floor (adjustedTime / period);
 			if ((cycles & 1) == 1) {
-				pctSpin = Anims.getPct(animPeriod - remainder, animPeriod, mode);
+				pctSpin = Anims.getPct(period - remainder, period, mode);
 			} else {
-				pctSpin = Anims.getPct(remainder, animPeriod, mode);
+				pctSpin = Anims.getPct(remainder, period, mode);
 			}
 		} else {
-			pctSpin = Anims.getPct(remainder, animPeriod, mode);
+			pctSpin = Anims.getPct(remainder, period, mode);
 		}
 		return Vector3.LerpUnclamped (minVec, maxVec, pctSpin);
 	}
