@@ -590,6 +590,7 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
 		{
 			resetStackCards(stack);
 		}
+		resetStackCards(drawStack);
 		resetStackCards(wasteStack);
 		resetStackCards(freeStack);
 		resetStackCards(doneStack);

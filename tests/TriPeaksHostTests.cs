@@ -22,6 +22,16 @@ public class TriPeaksHostTests
 		Assert.Equal(23, game.drawStack.numCards());
 		Assert.True(game.wasteStack.cards.Single().faceUp);
 
+		// a new game from the summary deals the whole deck again, the stock included
+		string[] stock = game.drawStack.cards.Select(c => c.name).ToArray();
+		HostApp.Execute("press TriPeaksSolitaireGameController.requestEndGame");
+		HostApp.Execute("press TriPeaksSolitaireGameController.confirmEndGame 2");
+		HostApp.Execute("wait 3");
+		HostApp.Execute("press ScoreSummaryView.newGame");
+		HostApp.Wait(4f);
+		Assert.Equal(23, game.drawStack.numCards());
+		Assert.NotEqual(stock, game.drawStack.cards.Select(c => c.name));
+
 		for (int i = 0; i < 18; i++)
 		{
 			HostApp.Execute("tap tableStacks[" + i + "]");
