@@ -12,8 +12,7 @@ public class GolfStreakNode : MonoBehaviour {
   public Anims.Modes scaleOutMode = Anims.Modes.EaseIn;
 
   /// <summary>
-  /// Does nothing when bonusImg is unassigned. Without animation the icon simply appears at
-  /// whatever scale it last had.
+  /// Does nothing when bonusImg is unassigned. Without animation the icon appears at full scale.
   /// </summary>
   public void showBonus(bool animated) {
     if (bonusImg == null) {
@@ -24,6 +23,8 @@ public class GolfStreakNode : MonoBehaviour {
     if (animated) {
       bonusImg.gameObject.Activate();
       StartCoroutine(Anims.scale(bonusImg.transform, 0f, 1f, scaleTime, 0f, scaleMode));
+    } else {
+      bonusImg.transform.localScale = Vector3.one;
     }
   }
 
