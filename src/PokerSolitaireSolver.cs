@@ -174,19 +174,19 @@ public class PokerSolitaireSolver
 		{
 			return false;
 		}
-		int num = 1;
+		int runLength = 1;
 		Card.Value val = stack[count - 1].val;
-		int num2 = stack[count - 1].PokerValue;
+		int prevPokerValue = stack[count - 1].PokerValue;
 		models.Clear();
 		models.Add(stack[count - 1]);
 		for (int i = count - 2; i >= 0; i--)
 		{
 			int pokerValue = stack[i].PokerValue;
-			if (num2 - pokerValue == 1)
+			if (prevPokerValue - pokerValue == 1)
 			{
 				models.Add(stack[i]);
-				num++;
-				if (num >= 5)
+				runLength++;
+				if (runLength >= 5)
 				{
 					highCard = val;
 					return true;
@@ -200,15 +200,15 @@ public class PokerSolitaireSolver
 				}
 				models.Clear();
 				models.Add(stack[i]);
-				num = 1;
+				runLength = 1;
 				val = stack[i].val;
 			}
-			num2 = pokerValue;
+			prevPokerValue = pokerValue;
 		}
 		// Wheel: when the scan ends on a four-card run down to the Two (5-4-3-2) and the top card
 		// is an ace, the ace is added as the low card. For 2,3,4,5,A the high card is reported as
 		// Five.
-		if (num == 4 && num2 == 2 && stack[count - 1].val == Card.Value.Ace)
+		if (runLength == 4 && prevPokerValue == 2 && stack[count - 1].val == Card.Value.Ace)
 		{
 			models.Add(stack[count - 1]);
 			highCard = Card.Value.Five;
@@ -310,13 +310,13 @@ public class PokerSolitaireSolver
 		{
 			if (this.cardCounts[j] >= target)
 			{
-				int num = 0;
+				int added = 0;
 				for (int k = this.sortedHand.Count - 1; k >= 0; k--)
 				{
 					if ((int)this.sortedHand[k].val == j + 1)
 					{
 						models.Add(this.sortedHand[k]);
-						if (++num >= target)
+						if (++added >= target)
 						{
 							break;
 						}
@@ -335,36 +335,36 @@ public class PokerSolitaireSolver
 	/// </summary>
 	private bool handHasSeparateRuns(int targetSm, int targetLg, ref Card.Value highCard, List<Card> models)
 	{
-		bool flag = false;
-		bool flag2 = false;
-		Card.Value val = Card.Value.Two;
+		bool foundLarge = false;
+		bool foundSmall = false;
+		Card.Value smallVal = Card.Value.Two;
 		if (this.cardCounts[0] >= targetLg)
 		{
-			flag = true;
+			foundLarge = true;
 			highCard = Card.Value.Ace;
 		}
 		else if (this.cardCounts[0] >= targetSm)
 		{
-			flag2 = true;
-			val = Card.Value.Ace;
+			foundSmall = true;
+			smallVal = Card.Value.Ace;
 		}
 		for (int i = 12; i > 0; i--)
 		{
-			bool flag3 = false;
-			if (!flag && this.cardCounts[i] >= targetLg)
+			bool takenAsLarge = false;
+			if (!foundLarge && this.cardCounts[i] >= targetLg)
 			{
-				flag3 = true;
-				flag = true;
+				takenAsLarge = true;
+				foundLarge = true;
 				highCard = (Card.Value)(i + 1);
 			}
-			// flag3 keeps a value that was just taken as the large run from also counting as the
+			// takenAsLarge keeps a value that was just taken as the large run from also counting as the
 			// small one.
-			if (!flag3 && !flag2 && this.cardCounts[i] >= targetSm)
+			if (!takenAsLarge && !foundSmall && this.cardCounts[i] >= targetSm)
 			{
-				flag2 = true;
-				val = (Card.Value)(i + 1);
+				foundSmall = true;
+				smallVal = (Card.Value)(i + 1);
 			}
-			if (flag2 && flag)
+			if (foundSmall && foundLarge)
 			{
 				for (int j = this.sortedHand.Count - 1; j >= 0; j--)
 				{
@@ -372,7 +372,7 @@ public class PokerSolitaireSolver
 					{
 						models.Add(this.sortedHand[j]);
 					}
-					if (this.sortedHand[j].val == val)
+					if (this.sortedHand[j].val == smallVal)
 					{
 						models.Add(this.sortedHand[j]);
 					}
@@ -412,8 +412,8 @@ public class PokerSolitaireSolver
 		else
 		{
 			int j = 0;
-			int count2 = list.Count;
-			while (j < count2)
+			int count = list.Count;
+			while (j < count)
 			{
 				if (list[j].PokerValue < card.PokerValue)
 				{
@@ -434,10 +434,10 @@ public class PokerSolitaireSolver
 		{
 			Card card = allCards[i];
 			this.sortedHandOptimal.Add(card);
-			int index = (int)(card.val - Card.Value.Ace);
+			int valueIndex = (int)(card.val - Card.Value.Ace);
 			// Counts are capped at two because at most two candidate cards are used in any one
 			// hand.
-			this.cardCountsOptimal[index] = Mathf.Min(2, this.cardCountsOptimal[index] + 1);
+			this.cardCountsOptimal[valueIndex] = Mathf.Min(2, this.cardCountsOptimal[valueIndex] + 1);
 			switch (card.suit)
 			{
 			case Card.Suit.Clubs:
@@ -577,25 +577,25 @@ public class PokerSolitaireSolver
 	/// </summary>
 	private bool stackHasRoyalFlushOptimal(List<Card> sharedStack, List<Card> stackOptimal, ref Card.Value highCard, List<Card> models)
 	{
-		int count = sharedStack.Count;
-		int count2 = stackOptimal.Count;
-		if (count >= 3 && count + count2 >= 5)
+		int sharedCount = sharedStack.Count;
+		int optimalCount = stackOptimal.Count;
+		if (sharedCount >= 3 && sharedCount + optimalCount >= 5)
 		{
 			this.tempStack.Clear();
-			for (int i = 0; i < count; i++)
+			for (int i = 0; i < sharedCount; i++)
 			{
 				this.tempStack.Add(sharedStack[i]);
 			}
-			if (count2 == 0)
+			if (optimalCount == 0)
 			{
 				// With no candidates of this suit, only the shared cards are tested, and they
 				// still need an ace on top.
 				return this.tempStack[this.tempStack.Count - 1].val == Card.Value.Ace && this.stackHasStraight(this.tempStack, true, ref highCard, models);
 			}
-			for (int j = 0; j < count2; j++)
+			for (int j = 0; j < optimalCount; j++)
 			{
 				this.addSorted(this.tempStack, stackOptimal[j], true);
-				if (count2 == 1)
+				if (optimalCount == 1)
 				{
 					if (this.tempStack[this.tempStack.Count - 1].val == Card.Value.Ace && this.stackHasStraight(this.tempStack, true, ref highCard, models))
 					{
@@ -604,7 +604,7 @@ public class PokerSolitaireSolver
 				}
 				else
 				{
-					for (int k = j + 1; k < count2; k++)
+					for (int k = j + 1; k < optimalCount; k++)
 					{
 						this.addSorted(this.tempStack, stackOptimal[k], true);
 						if (this.tempStack[this.tempStack.Count - 1].val == Card.Value.Ace && this.stackHasStraight(this.tempStack, true, ref highCard, models))
@@ -636,23 +636,23 @@ public class PokerSolitaireSolver
 	/// </summary>
 	private bool stackHasStraightOptimal(List<Card> sharedStack, List<Card> stackOptimal, ref Card.Value highCard, List<Card> models)
 	{
-		int count = sharedStack.Count;
-		int count2 = stackOptimal.Count;
-		if (count >= 3 && count + count2 >= 5)
+		int sharedCount = sharedStack.Count;
+		int optimalCount = stackOptimal.Count;
+		if (sharedCount >= 3 && sharedCount + optimalCount >= 5)
 		{
 			this.tempStack.Clear();
-			for (int i = 0; i < count; i++)
+			for (int i = 0; i < sharedCount; i++)
 			{
 				this.tempStack.Add(sharedStack[i]);
 			}
-			if (count2 == 0)
+			if (optimalCount == 0)
 			{
 				return this.stackHasStraight(this.tempStack, false, ref highCard, models);
 			}
-			for (int j = 0; j < count2; j++)
+			for (int j = 0; j < optimalCount; j++)
 			{
 				this.addSorted(this.tempStack, stackOptimal[j], true);
-				if (count2 == 1)
+				if (optimalCount == 1)
 				{
 					if (this.stackHasStraight(this.tempStack, false, ref highCard, models))
 					{
@@ -661,7 +661,7 @@ public class PokerSolitaireSolver
 				}
 				else
 				{
-					for (int k = j + 1; k < count2; k++)
+					for (int k = j + 1; k < optimalCount; k++)
 					{
 						this.addSorted(this.tempStack, stackOptimal[k], true);
 						if (this.stackHasStraight(this.tempStack, false, ref highCard, models))
@@ -689,23 +689,23 @@ public class PokerSolitaireSolver
 	/// </summary>
 	private bool stackHasFlushOptimal(List<Card> sharedStack, List<Card> stackOptimal, ref Card.Value highCard, List<Card> models)
 	{
-		int count = sharedStack.Count;
-		int count2 = stackOptimal.Count;
-		if (count >= 3 && count + count2 >= 5)
+		int sharedCount = sharedStack.Count;
+		int optimalCount = stackOptimal.Count;
+		if (sharedCount >= 3 && sharedCount + optimalCount >= 5)
 		{
 			models.Clear();
-			for (int i = 0; i < count; i++)
+			for (int i = 0; i < sharedCount; i++)
 			{
 				models.Add(sharedStack[i]);
 			}
-			for (int j = 0; j < count2 && j < 2; j++)
+			for (int j = 0; j < optimalCount && j < 2; j++)
 			{
-				this.addSorted(models, stackOptimal[count2 - (1 + j)], true);
+				this.addSorted(models, stackOptimal[optimalCount - (1 + j)], true);
 			}
-			int count3 = models.Count;
-			if (count3 > 5)
+			int modelCount = models.Count;
+			if (modelCount > 5)
 			{
-				models.RemoveRange(0, count3 - 5);
+				models.RemoveRange(0, modelCount - 5);
 			}
 			highCard = models[4].val;
 			return true;
@@ -725,84 +725,84 @@ public class PokerSolitaireSolver
 	/// </summary>
 	private bool handHasStraightOptimal(ref Card.Value highCard, List<Card> models)
 	{
-		bool flag = false;
-		Card.Value value = Card.Value.Two;
-		Card[] list = null;
+		bool foundStraight = false;
+		Card.Value bestHighCard = Card.Value.Two;
+		Card[] bestModels = null;
 		this.tempStack.Clear();
 		int i = 0;
-		int count = this.sortedHandUniqueVals.Count;
-		while (i < count)
+		int sharedCount = this.sortedHandUniqueVals.Count;
+		while (i < sharedCount)
 		{
 			this.tempStack.Add(this.sortedHandUniqueVals[i]);
 			i++;
 		}
-		int count2 = this.sortedHandUniqueValsOptimal.Count;
+		int optimalCount = this.sortedHandUniqueValsOptimal.Count;
 		int j = 0;
-		int num = count2 - 1;
-		while (j < num)
+		int pairStartLimit = optimalCount - 1;
+		while (j < pairStartLimit)
 		{
-			int index = count2 - (1 + j);
-			if (!this.containsValue(this.tempStack, this.sortedHandUniqueValsOptimal[index].val))
+			int firstIndex = optimalCount - (1 + j);
+			if (!this.containsValue(this.tempStack, this.sortedHandUniqueValsOptimal[firstIndex].val))
 			{
-				this.addSorted(this.tempStack, this.sortedHandUniqueValsOptimal[index], true);
+				this.addSorted(this.tempStack, this.sortedHandUniqueValsOptimal[firstIndex], true);
 				int k = j + 1;
-				while (k < count2)
+				while (k < optimalCount)
 				{
-					int index2 = count2 - (1 + k);
-					if (!this.containsValue(this.tempStack, this.sortedHandUniqueValsOptimal[index2].val))
+					int secondIndex = optimalCount - (1 + k);
+					if (!this.containsValue(this.tempStack, this.sortedHandUniqueValsOptimal[secondIndex].val))
 					{
-						this.addSorted(this.tempStack, this.sortedHandUniqueValsOptimal[index2], true);
+						this.addSorted(this.tempStack, this.sortedHandUniqueValsOptimal[secondIndex], true);
 						if (this.stackHasStraight(this.tempStack, false, ref highCard, models))
 						{
 							// If the first candidate is no higher than the straight's top, later
 							// pairs (all lower) cannot give a higher straight, so this one is
 							// returned.
-							if (Card.CompareValue(this.sortedHandUniqueValsOptimal[index].val, highCard) <= 0)
+							if (Card.CompareValue(this.sortedHandUniqueValsOptimal[firstIndex].val, highCard) <= 0)
 							{
 								return true;
 							}
-							if (!flag)
+							if (!foundStraight)
 							{
-								flag = true;
-								value = highCard;
-								list = models.ToArray();
+								foundStraight = true;
+								bestHighCard = highCard;
+								bestModels = models.ToArray();
 							}
-							else if (Card.CompareValue(highCard, value) >= 0)
+							else if (Card.CompareValue(highCard, bestHighCard) >= 0)
 							{
-								value = highCard;
-								list = models.ToArray();
+								bestHighCard = highCard;
+								bestModels = models.ToArray();
 							}
 						}
-						this.tempStack.Remove(this.sortedHandUniqueValsOptimal[index2]);
+						this.tempStack.Remove(this.sortedHandUniqueValsOptimal[secondIndex]);
 					}
 					k++;
 				}
-				this.tempStack.Remove(this.sortedHandUniqueValsOptimal[index]);
+				this.tempStack.Remove(this.sortedHandUniqueValsOptimal[firstIndex]);
 			}
 			j++;
 		}
-		if (!flag)
+		if (!foundStraight)
 		{
-			for (int m = 0; m < count2; m++)
+			for (int m = 0; m < optimalCount; m++)
 			{
 				if (!this.containsValue(this.tempStack, this.sortedHandUniqueValsOptimal[m].val))
 				{
 					this.addSorted(this.tempStack, this.sortedHandUniqueValsOptimal[m], true);
 				}
 			}
-			return this.tempStack.Count <= count + 1 && this.stackHasStraight(this.tempStack, false, ref highCard, models);
+			return this.tempStack.Count <= sharedCount + 1 && this.stackHasStraight(this.tempStack, false, ref highCard, models);
 		}
-		if (flag)
+		if (foundStraight)
 		{
 			// models and highCard hold the last attempt tried, so they are reset to the best one
 			// stored.
-			if (highCard != value)
+			if (highCard != bestHighCard)
 			{
-				highCard = value;
+				highCard = bestHighCard;
 				models.Clear();
-				for (int l = 0; l < list.Length; l++)
+				for (int l = 0; l < bestModels.Length; l++)
 				{
-					models.Add(list[l]);
+					models.Add(bestModels[l]);
 				}
 			}
 			return true;
@@ -818,32 +818,32 @@ public class PokerSolitaireSolver
 	private bool handHasRunOfValueOptimal(int target, Card.Value targetVal, List<Card> models, int limitOpt, out int usedOpt)
 	{
 		// The result is 0 either way, since the ace is the lowest enum value.
-		int num = (targetVal == Card.Value.Ace) ? 0 : ((int)(targetVal - Card.Value.Ace));
+		int valueIndex = (targetVal == Card.Value.Ace) ? 0 : ((int)(targetVal - Card.Value.Ace));
 		usedOpt = 0;
-		int num2 = this.cardCounts[num] + Mathf.Min(limitOpt, this.cardCountsOptimal[num]);
-		if (num2 >= target)
+		int availableCount = this.cardCounts[valueIndex] + Mathf.Min(limitOpt, this.cardCountsOptimal[valueIndex]);
+		if (availableCount >= target)
 		{
-			int num3 = target;
-			if (this.cardCounts[num] > 0)
+			int stillNeeded = target;
+			if (this.cardCounts[valueIndex] > 0)
 			{
-				for (int i = 0; i < this.sortedHand.Count && num3 > 0; i++)
+				for (int i = 0; i < this.sortedHand.Count && stillNeeded > 0; i++)
 				{
 					if (this.sortedHand[i].val == targetVal)
 					{
 						models.Add(this.sortedHand[i]);
-						num3--;
+						stillNeeded--;
 					}
 				}
 			}
-			if (this.cardCountsOptimal[num] > 0)
+			if (this.cardCountsOptimal[valueIndex] > 0)
 			{
-				for (int j = 0; j < this.sortedHandOptimal.Count && num3 > 0; j++)
+				for (int j = 0; j < this.sortedHandOptimal.Count && stillNeeded > 0; j++)
 				{
 					if (this.sortedHandOptimal[j].val == targetVal)
 					{
 						models.Add(this.sortedHandOptimal[j]);
 						usedOpt++;
-						num3--;
+						stillNeeded--;
 					}
 				}
 			}
@@ -854,61 +854,61 @@ public class PokerSolitaireSolver
 
 	private bool handHasRunOptimal(int target, ref Card.Value highCard, List<Card> models)
 	{
-		int num = 0;
-		int num2 = 0;
+		int valueIndex = 0;
+		int usedOpt = 0;
 		do
 		{
-			// num 0 stands for the ace and is checked first. After it comes 12 (King) down to 1
-			// (Two), and the loop ends when num returns to 0.
-			Card.Value val = (Card.Value)((num != 0) ? (num + 1) : 1);
-			if (this.handHasRunOfValueOptimal(target, val, models, 2, out num2))
+			// valueIndex 0 stands for the ace and is checked first. After it comes 12 (King) down to 1
+			// (Two), and the loop ends when valueIndex returns to 0.
+			Card.Value val = (Card.Value)((valueIndex != 0) ? (valueIndex + 1) : 1);
+			if (this.handHasRunOfValueOptimal(target, val, models, 2, out usedOpt))
 			{
 				highCard = val;
 				return true;
 			}
-			num = ((num != 0) ? (num - 1) : 12);
+			valueIndex = ((valueIndex != 0) ? (valueIndex - 1) : 12);
 		}
-		while (num > 0);
+		while (valueIndex > 0);
 		return false;
 	}
 
 	private bool handHasSeparateRunsOptimal(int targetSm, int targetLg, ref Card.Value highCard, List<Card> models)
 	{
-		int num = 0;
+		int largeIndex = 0;
 		do
 		{
-			Card.Value val = (Card.Value)((num != 0) ? (num + 1) : 1);
-			int num2 = 0;
+			Card.Value largeVal = (Card.Value)((largeIndex != 0) ? (largeIndex + 1) : 1);
+			int largeUsedOpt = 0;
 			// A large run found without a matching small run leaves its cards behind, so models is
 			// cleared before each new value is tried.
 			models.Clear();
-			if (this.handHasRunOfValueOptimal(targetLg, val, models, 2, out num2))
+			if (this.handHasRunOfValueOptimal(targetLg, largeVal, models, 2, out largeUsedOpt))
 			{
-				highCard = val;
+				highCard = largeVal;
 				// For two pair, the search starts at the first pair's value (which is skipped), so
 				// the second pair is a lower value or the ace. For a full house it starts at the
 				// ace and covers every other value.
-				int num3 = (targetLg == targetSm) ? num : 0;
+				int smallIndex = (targetLg == targetSm) ? largeIndex : 0;
 				do
 				{
-					if (num3 != num)
+					if (smallIndex != largeIndex)
 					{
-						Card.Value val2 = (Card.Value)((num3 != 0) ? (num3 + 1) : 1);
-						int num4 = 0;
+						Card.Value smallVal = (Card.Value)((smallIndex != 0) ? (smallIndex + 1) : 1);
+						int smallUsedOpt = 0;
 						// The small run may use only the candidate cards the large run left unused
-						// (2 - num2), keeping the total at two.
-						if (this.handHasRunOfValueOptimal(targetSm, val2, models, 2 - num2, out num4))
+						// (2 - largeUsedOpt), keeping the total at two.
+						if (this.handHasRunOfValueOptimal(targetSm, smallVal, models, 2 - largeUsedOpt, out smallUsedOpt))
 						{
 							return true;
 						}
 					}
-					num3 = ((num3 != 0) ? (num3 - 1) : 12);
+					smallIndex = ((smallIndex != 0) ? (smallIndex - 1) : 12);
 				}
-				while (num3 > 0);
+				while (smallIndex > 0);
 			}
-			num = ((num != 0) ? (num - 1) : 12);
+			largeIndex = ((largeIndex != 0) ? (largeIndex - 1) : 12);
 		}
-		while (num > 0);
+		while (largeIndex > 0);
 		models.Clear();
 		return false;
 	}
