@@ -122,7 +122,7 @@ public class PokerSolitaireSolver
 			Card model = stack.cards[i].model;
 			this.sortedHand.Add(model);
 			// Index is val - Ace, so an ace goes to slot 0 and a King to slot 12.
-			this.cardCounts[(int)(model.val - Card.Value.Ace)]++;
+			this.cardCounts[model.val - Card.Value.Ace]++;
 			switch (model.suit)
 			{
 			case Card.Suit.Clubs:
@@ -434,7 +434,7 @@ public class PokerSolitaireSolver
 		{
 			Card card = allCards[i];
 			this.sortedHandOptimal.Add(card);
-			int valueIndex = (int)(card.val - Card.Value.Ace);
+			int valueIndex = card.val - Card.Value.Ace;
 			// Counts are capped at two because at most two candidate cards are used in any one
 			// hand.
 			this.cardCountsOptimal[valueIndex] = Mathf.Min(2, this.cardCountsOptimal[valueIndex] + 1);
@@ -818,7 +818,7 @@ public class PokerSolitaireSolver
 	private bool handHasRunOfValueOptimal(int target, Card.Value targetVal, List<Card> models, int limitOpt, out int usedOpt)
 	{
 		// The result is 0 either way, since the ace is the lowest enum value.
-		int valueIndex = (targetVal == Card.Value.Ace) ? 0 : ((int)(targetVal - Card.Value.Ace));
+		int valueIndex = (targetVal == Card.Value.Ace) ? 0 : (targetVal - Card.Value.Ace);
 		usedOpt = 0;
 		int availableCount = this.cardCounts[valueIndex] + Mathf.Min(limitOpt, this.cardCountsOptimal[valueIndex]);
 		if (availableCount >= target)
