@@ -40,12 +40,12 @@ public class MultiplayerModel
 			{
 				return SkillzCrossPlatform.Random.InsideUnitSphere();
 			}
-			float f = Value();
-			float f2 = (float)System.Math.PI * Value();
-			float f3 = (float)System.Math.PI * 2f * Value();
-			float x = f * Mathf.Cos(f3) * Mathf.Sin(f2);
-			float y = f * Mathf.Sin(f3) * Mathf.Sin(f2);
-			float z = f * Mathf.Cos(f2);
+			float radius = Value();
+			float polarAngle = (float)System.Math.PI * Value();
+			float azimuthAngle = (float)System.Math.PI * 2f * Value();
+			float x = radius * Mathf.Cos(azimuthAngle) * Mathf.Sin(polarAngle);
+			float y = radius * Mathf.Sin(azimuthAngle) * Mathf.Sin(polarAngle);
+			float z = radius * Mathf.Cos(polarAngle);
 			return new Vector3(x, y, z);
 		}
 
@@ -55,12 +55,12 @@ public class MultiplayerModel
 			{
 				return SkillzCrossPlatform.Random.InsideUnitCircle();
 			}
-			float num = 1f;
-			float num2 = Value() * 2f * (float)System.Math.PI;
+			float radius = 1f;
+			float angle = Value() * 2f * (float)System.Math.PI;
 			return new Vector2
 			{
-				x = num * Mathf.Cos(num2),
-				y = num * Mathf.Sin(num2)
+				x = radius * Mathf.Cos(angle),
+				y = radius * Mathf.Sin(angle)
 			};
 		}
 
@@ -72,20 +72,20 @@ public class MultiplayerModel
 			}
 			// Draws a point in the unit disk, retrying while x²+y² > 1, then lifts it onto the
 			// sphere.
-			Vector3 vector = new Vector3();
-			float num;
+			Vector3 point = new Vector3();
+			float sqrRadius;
 			do
 			{
-				vector.x = 2f * Value() - 1f;
-				vector.y = 2f * Value() - 1f;
-				num = Mathf.Pow(vector.x, 2f) + Mathf.Pow(vector.y, 2f);
+				point.x = 2f * Value() - 1f;
+				point.y = 2f * Value() - 1f;
+				sqrRadius = Mathf.Pow(point.x, 2f) + Mathf.Pow(point.y, 2f);
 			}
-			while (num > 1f);
-			float num2 = 2f * Mathf.Sqrt(1f - num);
-			vector.x *= num2;
-			vector.y *= num2;
-			vector.z = 2f * num - 1f;
-			return vector;
+			while (sqrRadius > 1f);
+			float scale = 2f * Mathf.Sqrt(1f - sqrRadius);
+			point.x *= scale;
+			point.y *= scale;
+			point.z = 2f * sqrRadius - 1f;
+			return point;
 		}
 
 		public static Quaternion RotationUniform()
@@ -94,17 +94,17 @@ public class MultiplayerModel
 			{
 				return SkillzCrossPlatform.Random.RotationUniform();
 			}
-			float num = Value();
-			float num2 = Value();
-			float num3 = Value();
+			float u1 = Value();
+			float u2 = Value();
+			float u3 = Value();
 			// The squares of the four parts sum to (1-u) + u = 1, so the quaternion is unit
 			// length.
-			float num4 = Mathf.Sqrt(num);
-			float num5 = Mathf.Sqrt(1f - num);
-			float x = num5 * Mathf.Sin(Mathf.PI * 2f * num2);
-			float y = num5 * Mathf.Cos(Mathf.PI * 2f * num2);
-			float z = num4 * Mathf.Sin(Mathf.PI * 2f * num3);
-			float w = num4 * Mathf.Cos(Mathf.PI * 2f * num3);
+			float sqrtU1 = Mathf.Sqrt(u1);
+			float sqrtOneMinusU1 = Mathf.Sqrt(1f - u1);
+			float x = sqrtOneMinusU1 * Mathf.Sin(Mathf.PI * 2f * u2);
+			float y = sqrtOneMinusU1 * Mathf.Cos(Mathf.PI * 2f * u2);
+			float z = sqrtU1 * Mathf.Sin(Mathf.PI * 2f * u3);
+			float w = sqrtU1 * Mathf.Cos(Mathf.PI * 2f * u3);
 			return new Quaternion(x, y, z, w);
 		}
 
@@ -123,9 +123,9 @@ public class MultiplayerModel
 			{
 				return SkillzCrossPlatform.Random.Range(min, max);
 			}
-			float num = Value();
+			float draw = Value();
 			// With min 2, max 6 and a draw of 0.25, the result is 3.
-			return min + num * (max - min);
+			return min + draw * (max - min);
 		}
 
 		public static int Range(int min, int max)
@@ -134,10 +134,10 @@ public class MultiplayerModel
 			{
 				return SkillzCrossPlatform.Random.Range(min, max);
 			}
-			float num = Value();
+			float draw = Value();
 			// Truncation keeps max out whenever the draw is below 1: min 0, max 10 and a draw of
 			// 0.99 give 9.
-			return min + (int)(num * (float)(max - min));
+			return min + (int)(draw * (max - min));
 		}
 
 		/// <summary>
@@ -166,14 +166,14 @@ public class MultiplayerModel
 
 		public static float SeededRange(float min, float max)
 		{
-			float num = SeededValue();
-			return min + num * (max - min);
+			float draw = SeededValue();
+			return min + draw * (max - min);
 		}
 
 		public static int SeededRange(int min, int max)
 		{
-			float num = SeededValue();
-			return min + (int)(num * (float)(max - min));
+			float draw = SeededValue();
+			return min + (int)(draw * (max - min));
 		}
 	}
 
@@ -199,7 +199,7 @@ public class MultiplayerModel
 	/// </summary>
 	public static Dictionary<string, string> GetMatchRules()
 	{
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
+		Dictionary<string, string> rules = new Dictionary<string, string>();
 		if (AppModel.SkillzEnabled)
 		{
 			Hashtable matchRules = SkillzCrossPlatform.GetMatchRules();
@@ -207,11 +207,11 @@ public class MultiplayerModel
 			{
 				foreach (string key in matchRules.Keys)
 				{
-					dictionary[key] = matchRules[key].ToString();
+					rules[key] = matchRules[key].ToString();
 				}
 			}
 		}
-		return dictionary;
+		return rules;
 	}
 
 	public static void AbortMatch()
