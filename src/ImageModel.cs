@@ -63,18 +63,18 @@ public class ImageModel
 		Texture2D texture = req.texture;
 		if (!(texture == null))
 		{
-			Sprite value = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-			imageCache[name] = value;
+			Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+			imageCache[name] = sprite;
 			if (saveToFile)
 			{
 				// Slashes are flattened so each name maps to one file in the data folder.
 				// checkCachedImage must use the same mapping.
-				string text = name.Replace("/", "_");
-				string text2 = Application.persistentDataPath + "/" + text;
+				string fileName = name.Replace("/", "_");
+				string filePath = Application.persistentDataPath + "/" + fileName;
 				// An existing file is never overwritten.
-				if (!File.Exists(text2))
+				if (!File.Exists(filePath))
 				{
-					File.WriteAllBytes(text2, req.bytes);
+					File.WriteAllBytes(filePath, req.bytes);
 				}
 			}
 		}
@@ -94,11 +94,11 @@ public class ImageModel
 		{
 			return true;
 		}
-		string text = name.Replace("/", "_");
-		string text2 = Application.persistentDataPath + "/" + text;
-		if (File.Exists(text2))
+		string fileName = name.Replace("/", "_");
+		string filePath = Application.persistentDataPath + "/" + fileName;
+		if (File.Exists(filePath))
 		{
-			obj.StartCoroutine(loadImageFromFile(text2, name));
+			obj.StartCoroutine(loadImageFromFile(filePath, name));
 			return true;
 		}
 		return false;
@@ -109,13 +109,13 @@ public class ImageModel
 		WWW req = new WWW("file:///" + filename);
 		yield return req;
 		Texture2D texture = req.texture;
-		if ((bool)texture)
+		if (texture)
 		{
 			Texture2D mainTexture = new Texture2D(2, 2);
 			req.LoadImageIntoTexture(mainTexture);
 			UnityEngine.Object.Destroy(texture);
-			Sprite value = Sprite.Create(mainTexture, new Rect(0, 0, mainTexture.width, mainTexture.height), new Vector2(0.5f, 0.5f));
-			imageCache[cacheName] = value;
+			Sprite sprite = Sprite.Create(mainTexture, new Rect(0, 0, mainTexture.width, mainTexture.height), new Vector2(0.5f, 0.5f));
+			imageCache[cacheName] = sprite;
 		}
 		else
 		{
