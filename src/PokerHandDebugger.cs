@@ -34,9 +34,9 @@ public class PokerHandDebugger : MonoBehaviour
         // V per index, defaulting to suit 0 and value 2.
         for (int ii = 0; ii < bestHandSizeToday; ii++)
         {
-            int num = PlayerPrefs.GetInt("Poker_TopHandToday_S" + ii, 0);
-            int value = PlayerPrefs.GetInt("Poker_TopHandToday_V" + ii, 2);
-            bestHandToday.Add(new Card((Card.Value)value, (Card.Suit)num));
+            int suit = PlayerPrefs.GetInt("Poker_TopHandToday_S" + ii, 0);
+            int val = PlayerPrefs.GetInt("Poker_TopHandToday_V" + ii, 2);
+            bestHandToday.Add(new Card((Card.Value)val, (Card.Suit)suit));
         }
         bestHandScoreAlltime = PlayerPrefs.GetInt("Poker_TopHandScoreAlltime", bestHandScoreAlltime);
         bestHandTypeAlltime = (PokerGameSession.HandType)PlayerPrefs.GetInt("Poker_TopHandTypeAlltime", (int)bestHandTypeAlltime);
@@ -44,9 +44,9 @@ public class PokerHandDebugger : MonoBehaviour
         bestHandAlltime.Clear();
         for (int ii = 0; ii < bestHandSizeAlltime; ii++)
         {
-            int num = PlayerPrefs.GetInt("Poker_TopHandAlltime_S" + ii, 0);
-            int value = PlayerPrefs.GetInt("Poker_TopHandAlltime_V" + ii, 2);
-            bestHandAlltime.Add(new Card((Card.Value)value, (Card.Suit)num));
+            int suit = PlayerPrefs.GetInt("Poker_TopHandAlltime_S" + ii, 0);
+            int val = PlayerPrefs.GetInt("Poker_TopHandAlltime_V" + ii, 2);
+            bestHandAlltime.Add(new Card((Card.Value)val, (Card.Suit)suit));
         }
 
         StringBuilder sb = new StringBuilder();
