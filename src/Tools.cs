@@ -18,10 +18,10 @@ public static class Tools
         {
             try
             {
-                T obj = (T)data[label];
-                if(obj != null)
+                T value = (T)data[label];
+                if(value != null)
                 {
-                    return obj;
+                    return value;
                 }
             }
             catch
