@@ -77,8 +77,8 @@ public class GameSimModelKlondike
 	public void setup(int drawCardsNew, CardDeck deck)
 	{
 		clearStacks();
-		int num = deck.numCards();
-		for (int i = 0; i < num; i++)
+		int numCards = deck.numCards();
+		for (int i = 0; i < numCards; i++)
 		{
 			simCards[i].copy(deck.cardAt(i));
 			simDraw.addCard(simCards[i], forced: true);
@@ -88,19 +88,19 @@ public class GameSimModelKlondike
 		// its right. Column k ends with k+1 cards, 28 in all.
 		for (int j = 0; j < simTable.Length; j++)
 		{
-			SimCard simCard = simDraw.topCard(removeCard: true);
-			if (simCard != null)
+			SimCard card = simDraw.topCard(removeCard: true);
+			if (card != null)
 			{
-				simCard.faceUp = true;
-				simTable[j].addCard(simCard, forced: true);
+				card.faceUp = true;
+				simTable[j].addCard(card, forced: true);
 			}
 			for (int k = j + 1; k < simTable.Length; k++)
 			{
-				simCard = simDraw.topCard(removeCard: true);
-				if (simCard != null)
+				card = simDraw.topCard(removeCard: true);
+				if (card != null)
 				{
-					simCard.faceUp = false;
-					simTable[k].addCard(simCard, forced: true);
+					card.faceUp = false;
+					simTable[k].addCard(card, forced: true);
 				}
 			}
 		}
@@ -116,25 +116,25 @@ public class GameSimModelKlondike
 		{
 			return false;
 		}
-		Card.Value value = Card.Value.King;
+		Card.Value lastValue = Card.Value.King;
 		foreach (SimCard card in simWaste.cards)
 		{
-			if (card.val > value)
+			if (card.val > lastValue)
 			{
 				return false;
 			}
-			value = card.val;
+			lastValue = card.val;
 		}
 		for (int i = 0; i < simTable.Length; i++)
 		{
-			value = Card.Value.King;
-			foreach (SimCard card2 in simTable[i].cards)
+			lastValue = Card.Value.King;
+			foreach (SimCard card in simTable[i].cards)
 			{
-				if (!card2.faceUp || card2.val > value)
+				if (!card.faceUp || card.val > lastValue)
 				{
 					return false;
 				}
-				value = card2.val;
+				lastValue = card.val;
 			}
 		}
 		return true;
@@ -186,27 +186,27 @@ public class GameSimModelKlondike
 	{
 		for (int i = 0; i < simTable.Length; i++)
 		{
-			SimCardStack simCardStack = simTable[i];
+			SimCardStack tableStack = simTable[i];
 			nextStack = i;
-			SimCard simCard = simCardStack.topCard();
+			SimCard card = tableStack.topCard();
 			// The foundation is tried first for each column top, and the card exposed beneath it
 			// is flipped.
-			if (!skipFoundation && simToFoundation(simCard, performAction: true) >= 0)
+			if (!skipFoundation && simToFoundation(card, performAction: true) >= 0)
 			{
-				simCardStack.removeCard(simCard);
-				simCardStack.flipTop();
+				tableStack.removeCard(card);
+				tableStack.flipTop();
 				return MoveType.TableToFoundation;
 			}
-			for (int j = 0; j < simCardStack.numCards(); j++)
+			for (int j = 0; j < tableStack.numCards(); j++)
 			{
-				simCard = simCardStack.peekCard(j);
+				card = tableStack.peekCard(j);
 				// Only face-up runs can move; the scan stops at the first face-down card.
-				if (!simCard.faceUp)
+				if (!card.faceUp)
 				{
 					break;
 				}
-				int num = simToTable(simCard, performAction: false);
-				if (num < 0 || num == i)
+				int tableIndex = simToTable(card, performAction: false);
+				if (tableIndex < 0 || tableIndex == i)
 				{
 					continue;
 				}
@@ -214,22 +214,22 @@ public class GameSimModelKlondike
 				// A run moves only if it exposes a face-down card or frees a card for the
 				// foundation. When it is the whole column, the target must be non-empty. This
 				// keeps runs from shuttling back and forth.
-				SimCard simCard2 = simCardStack.peekCard(j + 1);
-				if (simCard2 != null)
+				SimCard cardBelow = tableStack.peekCard(j + 1);
+				if (cardBelow != null)
 				{
-					if (!simCard2.faceUp)
+					if (!cardBelow.faceUp)
 					{
 						moveType = MoveType.TableToTable;
 					}
-					else if (simToFoundation(simCard2, performAction: false) >= 0)
+					else if (simToFoundation(cardBelow, performAction: false) >= 0)
 					{
 						moveType = MoveType.TableToTable;
 					}
 				}
 				else
 				{
-					SimCard simCard3 = simTable[num].topCard();
-					if (simCard3 != null)
+					SimCard targetTop = simTable[tableIndex].topCard();
+					if (targetTop != null)
 					{
 						moveType = MoveType.TableToTable;
 					}
@@ -237,9 +237,9 @@ public class GameSimModelKlondike
 				if (moveType != 0)
 				{
 					// With 5 cards and a match at j = 1, this gives 3.
-					int cards = simCardStack.numCards() - (j + 1);
-					simCardStack.split(cards, simTable[num], true);
-					simCardStack.flipTop();
+					int cards = tableStack.numCards() - (j + 1);
+					tableStack.split(cards, simTable[tableIndex], true);
+					tableStack.flipTop();
 					return moveType;
 				}
 			}
@@ -249,17 +249,17 @@ public class GameSimModelKlondike
 
 	private MoveType simWasteMove()
 	{
-		SimCard simCard = simWaste.topCard();
-		int num = simToFoundation(simCard, performAction: true);
-		if (num >= 0)
+		SimCard card = simWaste.topCard();
+		int stackIndex = simToFoundation(card, performAction: true);
+		if (stackIndex >= 0)
 		{
-			simWaste.removeCard(simCard);
+			simWaste.removeCard(card);
 			return MoveType.WasteToFoundation;
 		}
-		num = simToTable(simCard, performAction: true);
-		if (num >= 0)
+		stackIndex = simToTable(card, performAction: true);
+		if (stackIndex >= 0)
 		{
-			simWaste.removeCard(simCard);
+			simWaste.removeCard(card);
 			return MoveType.WasteToTable;
 		}
 		return MoveType.None;
@@ -269,11 +269,11 @@ public class GameSimModelKlondike
 	{
 		for (int i = 0; i < drawCards; i++)
 		{
-			SimCard simCard = simDraw.topCard(removeCard: true);
-			if (simCard != null)
+			SimCard card = simDraw.topCard(removeCard: true);
+			if (card != null)
 			{
-				simCard.faceUp = true;
-				simWaste.addCard(simCard);
+				card.faceUp = true;
+				simWaste.addCard(card);
 				continue;
 			}
 			return false;
@@ -310,12 +310,12 @@ public class GameSimModelKlondike
 			return moveType;
 		}
 		// The waste is turned back face down onto the draw pile, then searched once more.
-		int num = simWaste.numCards();
-		for (int i = 0; i < num; i++)
+		int numCards = simWaste.numCards();
+		for (int i = 0; i < numCards; i++)
 		{
-			SimCard simCard = simWaste.peekCard(i);
-			simCard.faceUp = false;
-			simDraw.addCard(simCard);
+			SimCard card = simWaste.peekCard(i);
+			card.faceUp = false;
+			simDraw.addCard(card);
 		}
 		simWaste.removeAll();
 		moveType = simNextWasteDrawMove();
@@ -332,21 +332,21 @@ public class GameSimModelKlondike
 	/// </summary>
 	private MoveType simFoundationBackToTable()
 	{
-		int num = 0;
+		int foundationIndex = 0;
 		while (true)
 		{
-			bool flag = false;
-			SimCardStack simCardStack = simFoundation[num];
-			SimCard simCard = simCardStack.topCard();
-			if (simCard != null)
+			bool movedCard = false;
+			SimCardStack foundationStack = simFoundation[foundationIndex];
+			SimCard card = foundationStack.topCard();
+			if (card != null)
 			{
 				for (int i = 0; i < simTable.Length; i++)
 				{
-					SimCardStack simCardStack2 = simTable[i];
-					if (simCardStack2.canAdd(simCard))
+					SimCardStack tableStack = simTable[i];
+					if (tableStack.canAdd(card))
 					{
-						simCardStack.removeCard(simCard);
-						simCardStack2.addCard(simCard);
+						foundationStack.removeCard(card);
+						tableStack.addCard(card);
 						MoveType moveType = simTableMove(skipFoundation: true);
 						if (moveType != 0)
 						{
@@ -357,16 +357,16 @@ public class GameSimModelKlondike
 						{
 							return moveType;
 						}
-						flag = true;
+						movedCard = true;
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (movedCard)
 			{
-				num = 0;
+				foundationIndex = 0;
 			}
-			else if (++num >= 4)
+			else if (++foundationIndex >= 4)
 			{
 				break;
 			}
@@ -399,7 +399,7 @@ public class GameSimModelKlondike
 		setup(drawCardsNew, deck);
 		moveCount = 0;
 		// Move cap so the search ends even if moves cycle.
-		int num = 512;
+		int maxMoves = 512;
 		solved = 0;
 		do
 		{
@@ -418,12 +418,12 @@ public class GameSimModelKlondike
 				return true;
 			}
 		}
-		while (moveCount < num);
+		while (moveCount < maxMoves);
 		for (int i = 0; i < 4; i++)
 		{
 			solved += simFoundation[i].numCards();
 		}
-		UnityEngine.Debug.LogFormat("FAILED after {0}/{1} moves, {2} solved", moveCount, num, solved);
+		UnityEngine.Debug.LogFormat("FAILED after {0}/{1} moves, {2} solved", moveCount, maxMoves, solved);
 		return false;
 	}
 }
