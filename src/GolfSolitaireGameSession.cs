@@ -130,9 +130,9 @@ public class GolfSolitaireGameSession : GameSession
 	{
 		streak++;
 		solvedCards++;
-		float num = scorePtsScoreWaste;
-		score += num;
-		return num;
+		float pointsScored = scorePtsScoreWaste;
+		score += pointsScored;
+		return pointsScored;
 	}
 
 	/// <summary>
@@ -147,24 +147,24 @@ public class GolfSolitaireGameSession : GameSession
 
 	public float scoreCardRemain()
 	{
-		float num = scorePtsCardsRemain;
-		score += num;
-		return num;
+		float pointsScored = scorePtsCardsRemain;
+		score += pointsScored;
+		return pointsScored;
 	}
 
 	public float scoreStackClear()
 	{
 		// Each clear is worth more than the one before: with base 100 and each 25, the first clear
 		// gives 100 and the third gives 150.
-		float num = scorePtsStackBase + (float)solvedStacks * scorePtsStackEach;
+		float pointsScored = scorePtsStackBase + solvedStacks * scorePtsStackEach;
 		solvedStacks++;
 		// The final bonus is added on the eighth clear and on any clear after it.
 		if (solvedStacks >= 8)
 		{
-			num += scorePtsStackFinal;
+			pointsScored += scorePtsStackFinal;
 		}
-		score += num;
-		return num;
+		score += pointsScored;
+		return pointsScored;
 	}
 
 	public void undoStackClear()
@@ -174,23 +174,22 @@ public class GolfSolitaireGameSession : GameSession
 
 	public float scoreGameDone()
 	{
-		float num = scorePtsGameDone;
-		score += num;
-		return num;
+		float pointsScored = scorePtsGameDone;
+		score += pointsScored;
+		return pointsScored;
 	}
 
 	private float computeSolvedCardScale()
 	{
 		// Rises linearly with solved cards and caps at 1 from 40 cards on; 20 cards gives 0.5.
-		float num = UnityEngine.Mathf.Clamp01((float)solvedCards / 40f);
-		return num;
+		return UnityEngine.Mathf.Clamp01(solvedCards / 40f);
 	}
 
 	public float computeTimeBonus(float timeRemain, float timeMax)
 	{
-		float num = computeSolvedCardScale();
+		float solvedCardScale = computeSolvedCardScale();
 		// With 20 cards solved, 30 s left and 4 points per second: 0.5 * 30 * 4 = 60.
-		scoreFromTime = num * timeRemain * scorePtsTimeRemain;
+		scoreFromTime = solvedCardScale * timeRemain * scorePtsTimeRemain;
 		return scoreFromTime;
 	}
 
@@ -213,7 +212,7 @@ public class GolfSolitaireGameSession : GameSession
 		{
 			if (streak % 3 == 0)
 			{
-				bonusLevel = UnityEngine.Mathf.FloorToInt((float)streak / 3f);
+				bonusLevel = UnityEngine.Mathf.FloorToInt(streak / 3f);
 			}
 		}
 		else if (streak < 20)
@@ -233,7 +232,7 @@ public class GolfSolitaireGameSession : GameSession
 			scoreDelta = 0f;
 			return;
 		}
-		scoreDelta = (float)bonusLevel * scorePtsStreakStep;
+		scoreDelta = bonusLevel * scorePtsStreakStep;
 		score += scoreDelta;
 	}
 
