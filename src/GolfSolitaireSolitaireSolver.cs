@@ -30,10 +30,9 @@ public class GolfSolitaireSolitaireSolver
 
 	public bool checkGameComplete()
 	{
-		CardStack[] array = tableStacks;
-		foreach (CardStack cardStack in array)
+		foreach (CardStack stack in tableStacks)
 		{
-			if (cardStack.numCards() > 0)
+			if (stack.numCards() > 0)
 			{
 				return false;
 			}
@@ -51,24 +50,23 @@ public class GolfSolitaireSolitaireSolver
 		{
 			return false;
 		}
-		PlayingCard playingCard = wasteStack.topCard(false, false);
-		PlayingCard playingCard2 = freeStack.topCard(false, false);
-		if (playingCard == null && playingCard2 == null)
+		PlayingCard wasteCard = wasteStack.topCard(false, false);
+		PlayingCard freeCard = freeStack.topCard(false, false);
+		if (wasteCard == null && freeCard == null)
 		{
 			return true;
 		}
 		// With no free card, the second waste card is paired as well.
-		if (playingCard2 == null)
+		if (freeCard == null)
 		{
-			playingCard2 = wasteStack.peekCard(1);
+			freeCard = wasteStack.peekCard(1);
 		}
-		CardStack[] array = tableStacks;
-		foreach (CardStack cardStack in array)
+		foreach (CardStack stack in tableStacks)
 		{
-			if (cardStack.numCards() > 0)
+			if (stack.numCards() > 0)
 			{
-				PlayingCard card = cardStack.topCard(false, false);
-				if (GolfSolitaireGameController.instance.canPairCards(playingCard, card) || GolfSolitaireGameController.instance.canPairCards(playingCard2, card))
+				PlayingCard card = stack.topCard(false, false);
+				if (GolfSolitaireGameController.instance.canPairCards(wasteCard, card) || GolfSolitaireGameController.instance.canPairCards(freeCard, card))
 				{
 					return false;
 				}
