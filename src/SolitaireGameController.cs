@@ -675,8 +675,8 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         }
         else
         {
-            int num2 = drawCards(num);
-            undoTrackDraw(num2);
+            int cards = drawCards(num);
+            undoTrackDraw(cards);
         }
 
         updateDrawStackGlow();
@@ -931,7 +931,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         float addedSpace = padRct.width - useScrWidth;
 
 
-        cardW = useScrWidth / (float)fitCardStackCount;
+        cardW = useScrWidth / fitCardStackCount;
         cardH = cardW / aspectW2H;
 
         if ( cardW > scrWidth)
