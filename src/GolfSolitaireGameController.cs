@@ -269,10 +269,10 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 
 		Vector2 cardSize = new Vector2 (cardW, cardH);
 
-		GameObject item = VisibleCards.instance.getCard (this, card);
-		if (item != null) {
-			item.transform.SetParent (inPlayPanel);
-			PlayingCard playingCard = item.GetComponent<PlayingCard> ();
+		GameObject cardObj = VisibleCards.instance.getCard (this, card);
+		if (cardObj != null) {
+			cardObj.transform.SetParent (inPlayPanel);
+			PlayingCard playingCard = cardObj.GetComponent<PlayingCard> ();
 			if (playingCard != null) {
 				playingCard.setBaseSize();
 				playingCard.scaleToSize (cardSize);
