@@ -703,8 +703,8 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
         var root = t.rect;
 
         // Standard (portrait) card layout
-        float w = (float) Screen.width;
-        float h = (float) Screen.height;
+        float w = Screen.width;
+        float h = Screen.height;
 
         // Find the biggest stack height to size all cards by
         RectTransform gr = (RectTransform) tableStackGrids[0].transform;
