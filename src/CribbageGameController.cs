@@ -502,17 +502,17 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		{
 			cardW = widthFromHeight;
 		}
-		Vector2 vector = new Vector2(cardW, cardH);
-		handStack.updateCardSize(vector);
-		cpuStack.updateCardSize(vector);
-		playStackPlayer.updateCardSize(vector);
-		playStackCPU.updateCardSize(vector);
-		flopStack.updateCardSize(vector);
-		drawStack.updateCardSize(vector);
-		doneStack.updateCardSize(vector);
+		Vector2 cardSize = new Vector2(cardW, cardH);
+		handStack.updateCardSize(cardSize);
+		cpuStack.updateCardSize(cardSize);
+		playStackPlayer.updateCardSize(cardSize);
+		playStackCPU.updateCardSize(cardSize);
+		flopStack.updateCardSize(cardSize);
+		drawStack.updateCardSize(cardSize);
+		doneStack.updateCardSize(cardSize);
 		// The deal and drag stacks are sized to exactly one card, centred on their anchor.
 		RectTransform dealRect = (RectTransform)dealStack.mTransform;
-		dealRect.offsetMax = vector * 0.5f;
+		dealRect.offsetMax = cardSize * 0.5f;
 		dealRect.offsetMin = -dealRect.offsetMax;
 		RectTransform dragRect = (RectTransform)dragStack.mTransform;
 		dragRect.offsetMax = dealRect.offsetMax;
@@ -2364,13 +2364,13 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 				entryFee = 100f * TetherSkillzDelegateCommon.lastMatchInfo.EntryPoints.Value;
 			}
 		}
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("multiplayer", game.multiplayer ? 1 : 0);
-		dictionary.Add("score", Mathf.RoundToInt(game.score));
-		dictionary.Add("reason", reason.ToString());
-		dictionary.Add("isCash", isCash);
-		dictionary.Add("entryFee", ((int)entryFee).ToString());
-		Analytics.track("game Done Cribbage", dictionary);
+		Dictionary<string, object> props = new Dictionary<string, object>();
+		props.Add("multiplayer", game.multiplayer ? 1 : 0);
+		props.Add("score", Mathf.RoundToInt(game.score));
+		props.Add("reason", reason.ToString());
+		props.Add("isCash", isCash);
+		props.Add("entryFee", ((int)entryFee).ToString());
+		Analytics.track("game Done Cribbage", props);
 	}
 
 	public void saveGame()
