@@ -357,8 +357,8 @@ public class PokerSolitaireSolver
 				foundLarge = true;
 				highCard = (Card.Value)(i + 1);
 			}
-			// takenAsLarge keeps a value that was just taken as the large run from also counting as the
-			// small one.
+			// takenAsLarge keeps a value that was just taken as the large run from also counting as
+			// the small one.
 			if (!takenAsLarge && !foundSmall && this.cardCounts[i] >= targetSm)
 			{
 				foundSmall = true;
@@ -781,17 +781,6 @@ public class PokerSolitaireSolver
 			}
 			j++;
 		}
-		if (!foundStraight)
-		{
-			for (int m = 0; m < optimalCount; m++)
-			{
-				if (!this.containsValue(this.tempStack, this.sortedHandUniqueValsOptimal[m].val))
-				{
-					this.addSorted(this.tempStack, this.sortedHandUniqueValsOptimal[m], true);
-				}
-			}
-			return this.tempStack.Count <= sharedCount + 1 && this.stackHasStraight(this.tempStack, false, ref highCard, models);
-		}
 		if (foundStraight)
 		{
 			// models and highCard hold the last attempt tried, so they are reset to the best one
@@ -807,7 +796,14 @@ public class PokerSolitaireSolver
 			}
 			return true;
 		}
-		return false;
+		for (int m = 0; m < optimalCount; m++)
+		{
+			if (!this.containsValue(this.tempStack, this.sortedHandUniqueValsOptimal[m].val))
+			{
+				this.addSorted(this.tempStack, this.sortedHandUniqueValsOptimal[m], true);
+			}
+		}
+		return this.tempStack.Count <= sharedCount + 1 && this.stackHasStraight(this.tempStack, false, ref highCard, models);
 	}
 
 	/// <summary>
@@ -858,8 +854,8 @@ public class PokerSolitaireSolver
 		int usedOpt = 0;
 		do
 		{
-			// valueIndex 0 stands for the ace and is checked first. After it comes 12 (King) down to 1
-			// (Two), and the loop ends when valueIndex returns to 0.
+			// valueIndex 0 stands for the ace and is checked first. After it comes 12 (King) down to
+			// 1 (Two), and the loop ends when valueIndex returns to 0.
 			Card.Value val = (Card.Value)((valueIndex != 0) ? (valueIndex + 1) : 1);
 			if (this.handHasRunOfValueOptimal(target, val, models, 2, out usedOpt))
 			{
