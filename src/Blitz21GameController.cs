@@ -615,7 +615,7 @@ public class Blitz21GameController : TimedGameController, ICardGameDelegate, IIn
 		cardH = hTarget / fitCardVCount;
 
 		// Card width divided by height.
-		float cardWByH = 0.72015655f;
+		float cardWByH = VisibleCards.DefaultAspect;
 		float impliedH = cardW / cardWByH;
 		
 		// Width drives the size unless one card's implied height exceeds the whole target height.

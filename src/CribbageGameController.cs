@@ -484,7 +484,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 	/// </summary>
 	private void computeCardSize()
 	{
-		float cardAspect = 0.72015655f;
+		float cardAspect = VisibleCards.DefaultAspect;
 		Rect rect = cardFillSpace.rect;
 		float fillWidth = Mathf.Clamp01(stackWidthPct / 100f) * rect.width;
 		float fillHeight = Mathf.Clamp01(stackHeightPct / 100f) * rect.height;

@@ -877,7 +877,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 		}
 
 		// Compute card size to perfectly fit the width...
-		const float aspect = 0.72015655f;		// playing card width / height
+		const float aspect = VisibleCards.DefaultAspect;		// playing card width / height
 		// Cards are first sized to fill stackWidthPct of the controller's width divided across
 		// fitCardStackCount columns. For example, a width of 800 at 95% gives 760, which is 95 per
 		// card and about 131.9 high.

@@ -524,7 +524,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 
 		// This is the card's width divided by its height, used to get one dimension from the
 		// other.
-		float trueCardW = 0.72015655f;
+		float trueCardW = VisibleCards.DefaultAspect;
 
 		float stackW = Mathf.Clamp01 (stackWidthPct / 100) * tr.width;
 		float gapW = tr.width - stackW;

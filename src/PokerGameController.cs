@@ -191,7 +191,7 @@ public class PokerGameController : TimedGameController, ICardGameDelegate, IInst
 
 		cardW = w / fitCardHCount;
 		cardH = h / fitCardVCount;
-		float aspect = 0.72015655f;
+		float aspect = VisibleCards.DefaultAspect;
 		float calcW = cardW / aspect;
 		if (calcW > cardH)
 		{

@@ -716,7 +716,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
         w = Mathf.Clamp01(stackWidthPct / 100f) * gridRect.width;
 
         // Card w/h. 150/218 (Lock constant ratio)
-        float cardAR = 0.72015655f;
+        float cardAR = VisibleCards.DefaultAspect;
 
         // Calculate spacing for <fitCardStackCount> over standard (portrat) card layout width
         float stackW = Mathf.Clamp01(stackWidthPct / 100f) * root.width;

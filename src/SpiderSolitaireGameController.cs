@@ -519,7 +519,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
       areaW = (Mathf.Clamp01(stackWidthPctWide / 100f) * gridSize.width);
     }
 
-    float deckRatio = 0.72015655f; // card width to height ratio
+    float deckRatio = VisibleCards.DefaultAspect; // card width to height ratio
 
     // compute maximum size based on width
     float cardsAreaW = Mathf.Clamp01 (stackWidthPct / 100f) * panelSize.width;

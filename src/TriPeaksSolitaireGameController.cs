@@ -616,7 +616,7 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
 		grid0width = Mathf.Clamp01(stackWidthPct / 100) * toWorld.width;
 
 		// Card width divided by height; a card's height is its width over this ratio.
-		float ratio = 0.72015655f;
+		float ratio = VisibleCards.DefaultAspect;
 
 		// this is the available size for all cards
 		float w = Mathf.Clamp01(stackWidthPct / 100) * mainRect.width;
