@@ -524,7 +524,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 
 		// This is the card's width divided by its height, used to get one dimension from the
 		// other.
-		float trueCardW = VisibleCards.DefaultAspect;
+		float cardAspect = VisibleCards.DefaultAspect;
 
 		float stackW = Mathf.Clamp01 (stackWidthPct / 100) * tr.width;
 		float gapW = tr.width - stackW;
@@ -532,16 +532,16 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 		// width, then shrunk if a card would be wider or taller than the table grid allows,
 		// keeping the aspect ratio.
 		cardW = stackW / fitCardStackCount;
-		cardH = cardW / trueCardW;
+		cardH = cardW / cardAspect;
 
 		if (cardW > w) {
 			cardW = w;
-			cardH = cardW / trueCardW;
+			cardH = cardW / cardAspect;
 			stackW = cardW * fitCardStackCount;
 		}
 		if (cardH > h) {
 			cardH = h;
-			cardW = cardH * trueCardW;
+			cardW = cardH * cardAspect;
 			stackW = cardW * fitCardStackCount;
 		}
 
