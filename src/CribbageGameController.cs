@@ -925,7 +925,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			}
 		}
 		// 71 is the target that ends the game; the same check follows every scoring play.
-		if (game.score >= 71f)
+		if (game.score >= CribbageGameSession.MaxPegScore)
 		{
 			StartCoroutine(finishGame(false));
 		}
@@ -1235,7 +1235,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		inputPause();
 		enableNextBtn(false);
 		clearSelectedCards(true, true);
-		if (game.score >= 71f)
+		if (game.score >= CribbageGameSession.MaxPegScore)
 		{
 			game.clampScoreToMaxPeg();
 			cribbageTimerView.setScoreAndUpdatePegs(game.score, true, handStack.getPosition());
@@ -1354,7 +1354,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		enableNextBtn(false);
 		float delay;
 		int reason;
-		if (game.score < 71f)
+		if (game.score < CribbageGameSession.MaxPegScore)
 		{
 			audioModel.Play(audioModel.outOfCards);
 			AudioModel.TriggerImpact(AudioModel.Impact.Medium);
@@ -1568,7 +1568,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		moveCard(card, playStackPlayer);
 		adjustStack(playStackCPU);
 		playPlayerCard(card);
-		if (game.score >= 71f)
+		if (game.score >= CribbageGameSession.MaxPegScore)
 		{
 			StartCoroutine(finishGame(false));
 		}
@@ -1614,7 +1614,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 				StartCoroutine(showPlayScoreCards(1));
 				cribbageTimerView.setScoreWithPlayBonus(game.score, labelInfoSide.transform.position, new CribbageGameSession.PlayResult(CribbageGameSession.PlayScoreType.PlayLastCard));
 				roundDone = true;
-				if (game.score >= 71f)
+				if (game.score >= CribbageGameSession.MaxPegScore)
 				{
 					StartCoroutine(finishGame(false));
 					yield break;
@@ -1873,7 +1873,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		moveCard(card, playStackPlayer);
 		adjustStack(playStackCPU);
 		playPlayerCard(card);
-		if (game.score >= 71f)
+		if (game.score >= CribbageGameSession.MaxPegScore)
 		{
 			StartCoroutine(finishGame(false));
 		}

@@ -75,7 +75,7 @@ public class CribbageScoreSummaryView : ScoreSummaryView
             bonusRow.Activate();
             // A base score below 71 gets the strike label, and 71 or more gets the perfect-game
             // label. The bonus amount itself comes from game.scoreBonus either way.
-            if (baseScore < 71)
+            if (baseScore < CribbageGameSession.MaxPegScore)
             {
                 bonusLabel.text = "Strike bonus";
             }
@@ -97,7 +97,7 @@ public class CribbageScoreSummaryView : ScoreSummaryView
         imageProgress.fillAmount = 0f;
         // Fill target is the base score over 71, clamped to 0..1, so 71 or more fills the bar
         // completely. For example, a base of 50 gives about 0.70 and a base of 90 gives 1.0.
-        progressMax = Mathf.Clamp01((float)baseScore / 71f);
+        progressMax = Mathf.Clamp01((float)baseScore / CribbageGameSession.MaxPegScore);
         progressFx.Deactivate();
         // The fire color and the progress effect depend on the configurable threshold rather than
         // on 71. With the default of 65, a base of 65 to 70 shows fire even though the bar is not
