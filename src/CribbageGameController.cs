@@ -1451,7 +1451,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		{
 			draggedCard.pickup(dragStack.mTransform);
 		}
-		dragStack.requestReorder(2);
+		dragStack.requestReorder(Depths.Dragging);
 		dragStack.updateCards(0, false);
 		return true;
 	}

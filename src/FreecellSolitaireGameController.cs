@@ -1047,7 +1047,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 				pc.pickup(dragStack.mTransform);
 			}
 			// The drag stack is drawn above the board but below modal dialogs.
-			dragStack.requestReorder(2);	// midway from BG and MODAL
+			dragStack.requestReorder(Depths.Dragging);	// midway from BG and MODAL
 			dragStack.updateCards(0, false, null, false);
 		}
 		else

@@ -1075,7 +1075,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
             {
                 crd.pickup(dragStack.mTransform, 1);
             }
-            dragStack.requestReorder(2);
+            dragStack.requestReorder(Depths.Dragging);
             dragStack.updateCards(0, false, null);
         }
         else
