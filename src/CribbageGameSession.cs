@@ -398,8 +398,6 @@ public class CribbageGameSession : GameSession
       if(score >= MaxPegScore){
         float trim = Mathf.Min(score - MaxPegScore, delta);
         delta -= trim;
-        if(delta < 0)
-          delta = 0;
         score -= trim;
       }
       scoreBase += delta;
