@@ -54,6 +54,9 @@ public class AlertDialog : MonoBehaviour
         if (this.shown) return;
         this.shown = true;
 
+        // Halts a running fade-out, so its completion cannot deactivate the dialog just shown.
+        StopAllCoroutines();
+
         if (animated)
         {
             StartCoroutine(Anims.interp(this.animSpeed, 0f, Anims.Modes.EaseOut, (float pct) => {
@@ -64,8 +67,6 @@ public class AlertDialog : MonoBehaviour
         }
         else
         {
-            // Halts a running fade-out, so its completion cannot deactivate the dialog just shown.
-            StopAllCoroutines();
             this.canvasGroup.alpha = 1f;
         }
 
