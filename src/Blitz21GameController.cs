@@ -427,6 +427,7 @@ public class Blitz21GameController : TimedGameController, ICardGameDelegate, IIn
 		if (drawStack.numCards() > 0)
 		{
 			undoTrackDraw();
+			blitzTimerView.hideWild();
 			drawCards();
 			updateCardsMoved();
 		}
@@ -618,9 +619,9 @@ public class Blitz21GameController : TimedGameController, ICardGameDelegate, IIn
 		float cardWByH = VisibleCards.DefaultAspect;
 		float impliedH = cardW / cardWByH;
 		
-		// Width drives the size unless one card's implied height exceeds the whole target height.
-		// Example: with hTarget 190, cardH 19 and impliedH 263.8, the card becomes about 13.7x19.
-		if (impliedH > hTarget)
+		// Width drives the size unless the implied height exceeds one card's share of the height.
+		// Example: with cardH 190 and impliedH 263.8, the card becomes about 136.8x190.
+		if (impliedH > cardH)
 		{
 			cardW = cardH * cardWByH;
 		}
@@ -1601,6 +1602,8 @@ public class Blitz21GameController : TimedGameController, ICardGameDelegate, IIn
 
 	private void showGameSummary(int reasonCode)
 	{
+		tipView.hide();
+
 		// Assumes a 52-card deck: every card that left the draw pile counts toward the time bonus.
 		int matching = 52 - drawStack.numCards();
 
