@@ -103,7 +103,6 @@ public class Blitz21StackView : MonoBehaviour {
 
 				hintArrow.enabled = false;
 			} else if (!enabled && hintArrow.enabled) {
-				// This cancels a countdown that may still be pending.
 				showHintTime = 0f;
 
 	            StartCoroutine(Anims.color(hintArrow, Colors.white(0f), hintArrowFadeTime,
@@ -111,6 +110,10 @@ public class Blitz21StackView : MonoBehaviour {
 	                    hintArrow.enabled = false;
 	                }));
 			} else {
+				// A disable cancels a countdown that may still be pending.
+				if (!enabled) {
+					showHintTime = 0f;
+				}
 				hintArrow.enabled = enabled;
 			}
 		} else {
