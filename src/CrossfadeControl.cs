@@ -40,7 +40,6 @@ public class CrossfadeControl : MonoBehaviour {
     }
 
     IEnumerator manageVolume() {
-        // With a fade time of 0 the loop is skipped and the volume is left unchanged.
         while (fadeTime < fadeTimeMax) {
             fadeTime += Time.deltaTime;
             float pct = Anims.getPct(fadeTime, fadeTimeMax, fadeMode);
@@ -48,6 +47,8 @@ public class CrossfadeControl : MonoBehaviour {
             src.volume = Mathf.Lerp(fadeStart, fadeTarget, pct);
             yield return null;
         }
+        // The fade ends on its target, also when its time is 0.
+        src.volume = fadeTarget;
 
         // A target of 0 or below stops the source once the fade ends.
         if (fadeTarget <= 0)
