@@ -921,7 +921,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 		}
 		foreach (CardStack stack in tableStacks)
 		{
-			stack.updateCardSize(newSize);
+			stack.updateCardSize(newSize, tableStackGrid.transform.worldRect());
 		}
 		foreach (CardStack stack in freeStacks)
 		{
