@@ -372,7 +372,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 
 		if (drawStack.numCards () > 0) {
 			undoTrackDraw (num);
-			drawCards (num);
+			undoDrawCardCount = drawCards (num);
 			updateCardsMoved ();
 			return true;
 		}
