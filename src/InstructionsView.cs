@@ -14,6 +14,8 @@ public class InstructionsView: MonoBehaviour, IPagedScrollDelegate {
 
 	public void showInstructions(IInstructionViewDelegate del = null) {
 		viewDelegate = del;
+		// Halts a running fade-out, so its end cannot deactivate the view just shown.
+		StopAllCoroutines();
 		gameObject.SetActive(true);
 		gameObject.GetComponent<CanvasGroup>().alpha = 1;
 
