@@ -317,7 +317,7 @@ public class PlayingCard :
 		if (animated) {
 			float faceTarget = (ccw ? -180f : 180f);
 			Rect cardRect = front.transform.worldRect();
-			float posMax = yaxis ? cardRect.width : cardRect.height;
+			float posMax = yaxis ? cardRect.height : cardRect.width;
 			StartCoroutine(Anims.interp(flipSpeed, delay, flipMode, 
 			(float pct)=>{
 				float curFace = Mathf.Lerp(0f, faceTarget, pct);
