@@ -351,7 +351,7 @@ public class PokerGameController : TimedGameController, ICardGameDelegate, IInst
 		game.resetScore();
 		pokerTimerView.setScore(game.score);
 		pokerTimerView.setMaxStages(game.stageMax);
-		pokerTimerView.setStage(0, 1f);
+		pokerTimerView.setStage(0, 1f, false);
 		audioModel.PlayMusic(audioModel.music);
 
 		drawStackRemain.text = "";
@@ -918,6 +918,11 @@ public class PokerGameController : TimedGameController, ICardGameDelegate, IInst
 		inputPause();
 		yield return moveCardToStack(card, stackView.stack);
 		bool stageDone = game.scoreCardPlayed();
+		// A done stage counts as scoring from here, so a timeout during the reveal waits for it.
+		if (stageDone)
+		{
+			scoringStage = true;
+		}
 
 		int remainingCount = 0;
 		for (int i = 0; i < playStacks.Length; i++)
