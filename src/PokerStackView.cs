@@ -82,6 +82,10 @@ public class PokerStackView : MonoBehaviour {
                     this.hintArrow.enabled = false;
                 }));
             } else {
+                // A disable cancels a countdown that may still be pending.
+                if (!enabled) {
+                    this.showHintTime = 0;
+                }
                 this.hintArrow.enabled = enabled;
             }
         } else {
