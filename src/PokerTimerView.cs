@@ -72,7 +72,7 @@ public class PokerTimerView : GameTimerView
             xform.SetParent(transform, false);
             xform.position = startPos;
             StartCoroutine(Anims.fadeIn(go, 0.2f, 0f, Anims.Modes.EaseOut, () => {
-                StartCoroutine(Anims.fadeOut(go, 0.2f, 0.3f, Anims.Modes.EaseIn));
+                StartCoroutine(Anims.fadeOut(go, 0.2f, 0.3f, Anims.Modes.EaseIn, () => go.Deactivate()));
             }));
         }
 
