@@ -8,9 +8,8 @@ public class Pulser : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Sine ranges -1 to 1 and the lerp is unclamped, so scale swings past scaleMin to scaleMin
-        // minus (scaleMax minus scaleMin), not between the two.
-        float t = Mathf.Sin(Time.timeSinceLevelLoad*speed);
+        // Sine's -1 to 1 is mapped to 0 to 1, so scale swings between scaleMin and scaleMax.
+        float t = 0.5f + 0.5f * Mathf.Sin(Time.timeSinceLevelLoad*speed);
         transform.localScale = Vector3.LerpUnclamped(scaleMin, scaleMax, t);
     }
 }
