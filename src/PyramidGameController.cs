@@ -455,6 +455,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
             if (card != null) {
                 tableStacks[i].addCard(card, true, false);
                 card.setOrigin(tableStacks[i]);
+                card.allowRaycasts(true);
 
                 card.pickup(inPlayPanel.transform);
                 card.dropAndFlip(tableStacks[i], 0f, true, true, true);
@@ -472,14 +473,16 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
             num = solGame.drawCards;
         }
 
-        // An empty draw stack means the tap recycles the waste. The session scores this through
+        // An empty draw stack means the tap recycles the waste, if it holds cards. The session scores this through
         // scoreWasteToHand, and the undo snapshot is taken first so undo can bring the old score
         // back.
         if (drawStack.numCards() <= 0) {
-            undoTrackRedraw();
-            solGame.scoreWasteToHand();
-            timerView.setScore(solGame.score, animated: true);
-            redrawWasteCards(true);
+            if (wasteStack.numCards() > 0) {
+                undoTrackRedraw();
+                solGame.scoreWasteToHand();
+                timerView.setScore(solGame.score, animated: true);
+                redrawWasteCards(true);
+            }
         }
         else {
             // Draw 3 cards
@@ -913,8 +916,8 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
                         CardStack nextRight = tableStacks[index + row + 1];
                         PlayingCard topRL = nextLeft.topCard();
                         PlayingCard topRR = nextRight.topCard();
-                        if ((topRL == card && topRR == null) ||
-                            (topRR == card && topRL == null)) {
+                        if ((nextLeft == card.parentStack && topRR == null) ||
+                            (nextRight == card.parentStack && topRL == null)) {
                             moveableHover = true;
                         }
                     }
@@ -1931,8 +1934,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
                 float scorePairWaste  = Tools.getFloat("ScorePairWaste",  parameters, -1);
                 float scoreTimeRemain = Tools.getFloat("ScoreTimeRemain", parameters, -1);
                 float scoreCardsRemain= Tools.getFloat("ScoreCardsRemain",parameters, -1);
-                // The key is read as "ScoresWasteToHand", with an s, unlike the field name.
-                float scoreWasteToHand= Tools.getFloat("ScoresWasteToHand",parameters, -1);
+                float scoreWasteToHand= Tools.getFloat("ScoreWasteToHand",parameters, -1);
                 int   freeRedraws     = Tools.getInt  ("FreeRedraws",     parameters, -1);
 
                 // Apply settings
