@@ -67,6 +67,7 @@ public class PyramidScoringKeyView : MonoBehaviour {
         // stays active.
         keyRows[activeIndex].color = colorActive;
         keyRows[activeIndex].transform.localScale = scaleActive * Vector3.one;
+        activeScales[activeIndex] = 1f;
     }
 
     public void reset() {
