@@ -868,7 +868,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         bool done = false;
         do
         {
-            PlayingCard card = stack.topCard();
+            PlayingCard card = stack.topCard(true);
             if (card == null)
             {
                 done = true;
