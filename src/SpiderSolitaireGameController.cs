@@ -1213,6 +1213,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
     // than a King; a break for "no target" leaves finished false and no end dialog is shown.
     if (finished) {
       // game done
+      solGame.scoreGameDone();
       confirmEndGame (reasonCode: 3);
     }
   }
