@@ -5,6 +5,7 @@ using UnityEngine.Networking;
 
 using UnityEngine.UI;
 using System.Linq;
+using System.Globalization;
 
 public static class Tools
 {
@@ -64,8 +65,7 @@ public static class Tools
             {
                 string str = (string)data[label];
                 float val;
-                // Parsing uses the current culture, so decimal separators depend on device locale.
-                if(str != null && float.TryParse(str, out val))
+                if(str != null && float.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
                 {
                     return val;
                 }
@@ -109,7 +109,7 @@ public static class Tools
             {
                 string str = data[label];
                 float val;
-                if(str != null && float.TryParse(str, out val))
+                if(str != null && float.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
                 {
                     return val;
                 }
