@@ -428,7 +428,7 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
 		if (drawStack.numCards() > 0)
 		{
 			undoTrackDraw(num);
-			drawCards(num);
+			undoDrawCardCount = drawCards(num);
 			updateCardsMoved();
 			return true;
 		}
