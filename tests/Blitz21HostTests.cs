@@ -19,6 +19,10 @@ public class Blitz21HostTests
 		string place(params int[] stacks) => string.Concat(stacks.Select(s => HostApp.Execute("press Blitz21GameController.tapStack " + s) + HostApp.Execute("wait 1")));
 		Assert.Equal(51, game.drawStack.numCards());
 		Assert.Equal("KC", cards(game.wasteStack));
+		// on 1080x1920 the height limits a card: about 131x182, not 205x285
+		Vector2 size = game.wasteStack.topCard().mTransform.worldRect().size;
+		Assert.Equal(131.4f, size.x, 1f);
+		Assert.Equal(182.4f, size.y, 1f);
 
 		// KC placed, 7C discarded (counted once, though it stays under the next cards), KD placed
 		output += place(0) + HostApp.Execute("tap drawStack") + place(1);

@@ -44,5 +44,11 @@ public class KlondikeHostTests
 		int final = (int)Mathf.Round(game.game.score);
 		Assert.Equal(Formatter.commaSep(final), game.scoreSummaryView.finalValue.text);
 		Assert.Equal(final, PlayerPrefs.GetInt("HIGHSCORE_klondike"));
+
+		// a new game gathers the face-down cards left on the table too: none keeps its front shown
+		HostApp.Execute("press ScoreSummaryView.newGame");
+		HostApp.Wait(3f);
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, game.tableStacks.Select(s => s.numCards()));
+		Assert.All(game.tableStacks.Append(game.drawStack).SelectMany(s => s.cards).Where(c => !c.faceUp), c => Assert.False(c.front.gameObject.activeSelf));
 	}
 }

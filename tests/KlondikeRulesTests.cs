@@ -80,6 +80,22 @@ public class KlondikeRulesTests
 		Assert.Equal(300f, game.roundTime);
 	}
 
+	[Fact]
+	public void MatchRulesAreReadAsInvariantTextWhateverTheDeviceLocale()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(120.5f, Tools.getFloat("RoundTime", new System.Collections.Generic.Dictionary<string, string> { { "RoundTime", "120.5" } }, -1f));
+			Assert.Equal(2.5f, Tools.getFloat("ScoreGameDone", new System.Collections.Hashtable { { "ScoreGameDone", "2.5" } }, -1f));
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
 	static SolitaireSolver solver(CardStack draw, CardStack waste, params CardStack[] table)
 	{
 		SolitaireSolver s = new SolitaireSolver();

@@ -10,9 +10,16 @@ public class PokerHostTests
 		UnityEngine.Random.InitState(11);
 		HostApp.Wait(2f);
 		string output = HostApp.Execute("press InstructionsView.hideInstructions");
-		HostApp.Wait(5f);
-		// the first launch goes straight into a game, and only the first
+		// the deal shows no stage 0 banner, only stage 1's once the hands are dealt
 		PokerGameController game = PokerGameController.instance;
+		Transform stagePanel = game.pokerTimerView.stagePanel;
+		for (int i = 0; i < 50; i++)
+		{
+			Assert.DoesNotContain(stagePanel.GetComponentsInChildren<PokerStageView>(), s => s.stageText.text == "STAGE 0 of 4");
+			HostApp.Wait(0.1f);
+		}
+		Assert.Equal("STAGE 1 of 4", stagePanel.GetComponentInChildren<PokerStageView>(true).stageText.text);
+		// the first launch goes straight into a game, and only the first
 		Assert.Equal(1, PlayerPrefs.GetInt("isReturningPlayer_Poker"));
 		PlayingCard ace = game.playStacks[0].cards[0];
 		Assert.Equal("AD", HostApp.CardName(ace.model));

@@ -39,11 +39,25 @@ public class PyramidHostTests
 		output += HostApp.Execute("tap drawStack") + HostApp.Execute("drag 8S 5H");
 		Assert.Equal(250f, game.solGame.score);
 
+		// the rest of the stock drawn and recycled (50 off)
+		for (int i = 0; i < 7; i++)
+		{
+			output += HostApp.Execute("tap drawStack");
+		}
+		output += HostApp.Execute("press PyramidGameController.requestDrawCards 0");
+		Assert.Equal(23, game.drawStack.numCards());
+		Assert.Equal(200f, game.solGame.score);
+
 		output += HostApp.Execute("press PyramidGameController.requestEndGame") + HostApp.Execute("press PyramidGameController.confirmEndGame 2");
 		HostApp.Wait(2f);
 		Assert.Equal("Game Over", game.scoreSummaryView.windowTitle.text);
 		Assert.True(game.solGame.scoreFromTime > 0);
-		Assert.Equal(Mathf.RoundToInt(game.solGame.score), Mathf.RoundToInt(250f + game.solGame.scoreFromTime));
+		Assert.Equal(Mathf.RoundToInt(game.solGame.score), Mathf.RoundToInt(200f + game.solGame.scoreFromTime));
+
+		// a new game deals the recycled cards too, none left with raycasts off
+		output += HostApp.Execute("press ScoreSummaryView.newGame");
+		HostApp.Wait(4f);
+		Assert.All(game.tableStacks, s => Assert.False(s.topCard().raycastDisabled));
 		Assert.DoesNotContain("Exception", output);
 	}
 }

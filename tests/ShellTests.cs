@@ -87,6 +87,11 @@ public class ShellTests
 		int drawn = game.drawStack.numCards();
 		HostApp.Execute("tap drawStack");
 		Assert.Equal(drawn, game.drawStack.numCards());
+		// unpaused and paused again at once, while the dialog still fades out: it stays up
+		game.unpauseGame();
+		game.pauseGame();
+		HostApp.Wait(1f);
+		Assert.True(game.pauseGameDialog.gameObject.activeInHierarchy);
 		HostApp.Execute("press SolitaireGameController.unpauseGame");
 		HostApp.Execute("wait 2");
 		Assert.NotEqual(clock, clock = game.timerView.tm_timer.text);

@@ -64,8 +64,11 @@ public class SpiderHostTests
 		Assert.DoesNotContain("Exception", output);
 	}
 
-	[Fact]
-	public void ClearingTheLastRunEndsTheRoundAsCompleteWithTheGameDoneBonus()
+	// the Ace played onto the run clears it; moved to an empty column it leaves single runs the auto-solve finishes
+	[Theory]
+	[InlineData("tableStacks[0]")]
+	[InlineData("tableStacks[2]")]
+	public void ClearingTheLastRunEndsTheRoundAsCompleteWithTheGameDoneBonus(string aceTo)
 	{
 		HostApp.Start(AppModel.GameConfig.Spider, false, null);
 		HostApp.Execute("press HomeScreenController.PlayCurrent");
@@ -86,7 +89,7 @@ public class SpiderHostTests
 		}
 		cards.ForEach(c => c.drop(game.doneStack, false));
 
-		string output = HostApp.Execute("drag AS tableStacks[0]");
+		string output = HostApp.Execute("drag AS " + aceTo);
 		output += HostApp.Execute("wait 3");
 		Assert.Equal("Game Complete", game.scoreSummaryView.windowTitle.text);
 		Assert.Equal(400f + game.solGame.scoreFromTime, game.solGame.score);

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -55,5 +56,33 @@ public class TriPeaksHostTests
 		Assert.Equal(game.game.solvedCards == 28 ? "Game Complete" : "Out of Moves", game.scoreSummaryView.windowTitle.text);
 		Assert.Contains("score=" + Mathf.RoundToInt(game.game.score) + ", cards=" + game.game.solvedCards, output);
 		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void AMatchDrawingTwoUndoesAShortDrawOfOneCard()
+	{
+		HostApp.Start(AppModel.GameConfig.TriPeaks, true, new Hashtable { { "DrawCards", "2" } });
+		// the match deal's seed: with one stock card left, a table card pairs the waste
+		SkillzCrossPlatform.HostRandomSeed = 5;
+		HostApp.Execute("press HomeScreenController.PlayMultiplayer");
+		HostApp.Execute("press InstructionsView.hideInstructions");
+		HostApp.Wait(4f);
+		TriPeaksSolitaireGameController game = TriPeaksSolitaireGameController.instance;
+		for (int i = 0; i < 11; i++)
+		{
+			HostApp.Execute("tap drawStack");
+		}
+		Assert.Equal(1, game.drawStack.numCards());
+
+		// a card played to the waste, then the last card drawn: undo takes back that one only
+		CardStack open = pairing(game, game.wasteStack.topCard());
+		PlayingCard played = open.topCard();
+		HostApp.Execute("tap " + open.name);
+		Assert.Same(played, game.wasteStack.topCard());
+		HostApp.Execute("tap drawStack");
+		Assert.Equal(0, game.drawStack.numCards());
+		HostApp.Execute("press TriPeaksSolitaireGameController.undoLastAction");
+		Assert.Equal(1, game.drawStack.numCards());
+		Assert.Same(played, game.wasteStack.topCard());
 	}
 }
