@@ -473,7 +473,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
             num = solGame.drawCards;
         }
 
-        // An empty draw stack means the tap recycles the waste, if it holds cards. The session scores this through
+        // An empty draw stack means the tap recycles the waste. The session scores this through
         // scoreWasteToHand, and the undo snapshot is taken first so undo can bring the old score
         // back.
         if (drawStack.numCards() <= 0) {
