@@ -631,6 +631,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 	{
 		gameDone = false;
 		firstInput = false;
+		hideTurnIndicators(false);
 		timerReset();
 		game.resetScore();
 		cribbageTimerView.setScoreAndUpdatePegs(game.score, false, Vector3.zero);
@@ -715,6 +716,8 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			playingCard.setMoveable(true);
 			playingCard.hideFace();
 			playingCard.clearForcedIndex();
+			playingCard.clearSelected();
+			playingCard.clearSecondaryHighlight(false);
 			if (playingCard.parentStack != null)
 			{
 				playingCard.parentStack.removeCard(playingCard);
@@ -1101,6 +1104,10 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 	/// </summary>
 	private void strikeout()
 	{
+		if (gameDone)
+		{
+			return;
+		}
 		gameDone = true;
 		inputPause();
 		timerPause();
@@ -2050,6 +2057,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 	{
 		if (playStackPlayer.numCards() == 2)
 		{
+			inputPause();
 			enableNextBtn(false);
 			if (cpuStack.numCards() <= 0)
 			{
@@ -2184,6 +2192,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		// draw pile is empty or the final round (stageMax) is reached. Cards already picked go back
 		// to the hand first, so they are discarded with it rather than left in the play row.
 		case State.DiscardingCrib:
+			inputPause();
 			for (int i = playStackPlayer.numCards() - 1; i >= 0; i--)
 			{
 				moveCard(playStackPlayer.cards[i], handStack, true, false);
