@@ -53,6 +53,7 @@ public class CribbageAudioModel : SolitaireAudioModel
 		if (src == scoreGo) return true;
 		if (src == scoreLastCard) return true;
 		if (src == outOfCards) return true;
+		if (src == gameDoneOutOfCards) return true;
 		if (System.Array.IndexOf(scoreScaleHand, src) >= 0) return true;
 		if (System.Array.IndexOf(scoreScaleCrib, src) >= 0) return true;
 		if (System.Array.IndexOf(scoreMugginsHand, src) >= 0) return true;
