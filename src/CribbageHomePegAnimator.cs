@@ -79,13 +79,13 @@ public class CribbageHomePegAnimator : MonoBehaviour
     
     void resetPegs ()
     {
-        leadPegR = 0;
+        leadPegR = 1;
         pegsR[0].position = pathR[0].position;
         pegsR[1].position = pathR[1].position;
         posR[0] = 0;
         posR[1] = 1;
         
-        leadPegB = 0;
+        leadPegB = 1;
         pegsB[0].position = pathB[0].position;
         pegsB[1].position = pathB[1].position;
         posB[0] = 0;
