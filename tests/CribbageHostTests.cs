@@ -21,9 +21,11 @@ public class CribbageHostTests
 		Assert.Equal("5D 3D 2C 10S KC JS", cards(game.handStack));
 		Assert.False(game.flopStack.cards[0].faceUp || game.cpuStack.cards.Any(c => c.faceUp));
 
-		foreach (string step in new[] { "tap 3D", "tap 2C", "press CribbageGameController.requestNext", "wait 2" })
+		foreach (string step in new[] { "tap 3D", "tap 2C", "press CribbageGameController.requestNext", "tap 5D", "wait 2" })
 			output += HostApp.Execute(step);
 		Assert.Equal("8H AH 2C 3D", cards(game.cpuStack));
+		// the tap right after Next is refused
+		Assert.Equal("5D 10S KC JS", cards(game.handStack));
 		Assert.True(game.flopStack.cards[0].faceUp);
 
 		// 10S, 8H, KC, AH: 29; the hand cannot play, so the CPU's Go: 2C for 31; then 5D, 3D, JS and the last card
@@ -40,6 +42,11 @@ public class CribbageHostTests
 		Assert.Equal(8f, session.scoreMuggins);
 		Assert.Equal(5f, session.score);
 		Assert.Equal(CribbageGameController.State.CountingCrib, game.state);
+
+		// a card selected when the game ends is not selected in the next deal
+		foreach (string step in new[] { "tap 8H", "press CribbageGameController.requestEndGame", "press CribbageGameController.confirmEndGame 2", "press CribbageGameController.startNewGame", "wait 8" })
+			output += HostApp.Execute(step);
+		Assert.DoesNotContain(new[] { game.handStack, game.cpuStack, game.flopStack, game.drawStack, game.doneStack }.SelectMany(s => s.cards), c => c.selected);
 		Assert.DoesNotContain("Exception", output);
 	}
 }
